@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace GameKit.Base
+{
+    /// <summary>
+    /// 加载方式
+    /// </summary>
+    public enum LoadingStyle
+    {
+        Immediately,
+        LoadingProgress
+    }
+
+    /// <summary>
+    /// Selects between interpolation and damping for smoothing.
+    /// </summary>
+    public enum SmoothMode
+    {
+        Lerp,
+        Damping
+    }
+
+    public enum SmoothMode2D
+    {
+        Lerp,
+        Damping
+    }
+}
