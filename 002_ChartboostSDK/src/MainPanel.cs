@@ -1034,7 +1034,7 @@ public class MainPanel : MonoBehaviour
 		// With no loaded score of the player's own, the board is not requested and a toast is
 		// shown instead.
 		if (Singleton<AccountManager>.Instance.myScore != null) {
-			Singleton<AccountManager>.Instance.LoadScore("LEADERBOARD_ID",10,GPBoardTimeSpan.ALL_TIME,GPCollectionType.GLOBAL);
+			Singleton<AccountManager>.Instance.LoadScore(AccountManager.leaderboard_level_id,10,GPBoardTimeSpan.ALL_TIME,GPCollectionType.GLOBAL);
 		} else {
 			SA.Common.Pattern.Singleton<AndroidNotificationManager>.Instance.ShowToastNotification("No Score", 3);
 		}

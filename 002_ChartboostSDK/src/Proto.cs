@@ -1,4 +1,3 @@
-using GameKit.Proto;
 
 //Auto Generate
 public enum PriceType
