@@ -49,6 +49,7 @@ public class GameStartup : GameLogic {
 
         Singleton<AdvertisementManager>.Instance.Init(unityAdsId);
         Singleton<SocialManager>.Instance.Init(gameUrl);
+        Singleton<NotificationManager>.Instance.Init();
 
         Singleton<UnityGuiManager>.Instance.Init(resolution);
         Singleton<UnityGuiManager>.Instance.OpenPanel(startupPanel, true);

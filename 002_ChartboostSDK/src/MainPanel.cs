@@ -606,7 +606,7 @@ public class MainPanel : MonoBehaviour
 			// before.
 			if (!reborn || Singleton<PlayerData>.Instance.rebornTimes>0) {
 				GameObject go = Singleton<UnityGuiManager>.Instance.CreateUI ("RebornItem", scrollView.content);
-				go.GetComponent<RebornItem> ().Init ();
+				go.GetComponent<RebornItem> ().Init (null);
 			}
 			scrollView.verticalNormalizedPosition = 1.0f;
 		}
@@ -642,7 +642,7 @@ public class MainPanel : MonoBehaviour
 		}
 		if (!reborn || Singleton<PlayerData>.Instance.rebornTimes>0) {
 			GameObject go = Singleton<UnityGuiManager>.Instance.CreateUI ("RebornItem", scrollView.content);
-			go.GetComponent<RebornItem> ().Init ();
+			go.GetComponent<RebornItem> ().Init (null);
 		}
 		RefreshCostEffectiveItem(StoreCostEffectiveNum);
 	}

@@ -16,13 +16,13 @@ namespace GameKit.Base
     /// </summary>
     public enum SmoothMode
     {
-        Lerp,
+        Linear,
         Damping
     }
 
     public enum SmoothMode2D
     {
-        Lerp,
+        Linear,
         Damping
     }
 }

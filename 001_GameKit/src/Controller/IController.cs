@@ -1,0 +1,9 @@
+namespace GameKit
+{
+	/// <summary>
+	/// Base of the controller interfaces, such as InputController.
+	/// </summary>
+	public interface IController
+	{
+	}
+}

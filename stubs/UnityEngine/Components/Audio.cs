@@ -1,0 +1,136 @@
+// Stand-in for Unity's AudioSource and AudioClip: no sound. The source keeps its clip and settings and what it
+// was told to play; a non-looping clip counts as playing for its length (a clip of length 0 only in the frame
+// it started), a looping one until Stop or Pause.
+using System;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        [SerializeField]
+        private AudioClip m_Clip;
+        [SerializeField]
+        private bool m_Loop;
+        [SerializeField]
+        private float m_Volume = 1f;
+        [SerializeField]
+        private bool m_Mute;
+        [SerializeField]
+        private bool m_PlayOnAwake = true;
+
+        // What was played: Play calls and PlayOneShot calls with their last clip.
+        [NonSerialized]
+        public int playCount;
+        [NonSerialized]
+        public int oneShotCount;
+        [NonSerialized]
+        public AudioClip lastOneShot;
+
+        [NonSerialized]
+        private bool m_Playing;
+        [NonSerialized]
+        private bool m_Paused;
+        [NonSerialized]
+        private float m_StartTime;
+        [NonSerialized]
+        private float m_PauseTime;
+
+        public AudioClip clip
+        {
+            get { return m_Clip; }
+            set { m_Clip = value; }
+        }
+
+        public bool loop
+        {
+            get { return m_Loop; }
+            set { m_Loop = value; }
+        }
+
+        public float volume
+        {
+            get { return m_Volume; }
+            set { m_Volume = value < 0f ? 0f : (value > 1f ? 1f : value); }
+        }
+
+        public bool mute
+        {
+            get { return m_Mute; }
+            set { m_Mute = value; }
+        }
+
+        public bool playOnAwake
+        {
+            get { return m_PlayOnAwake; }
+            set { m_PlayOnAwake = value; }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (!m_Playing || m_Paused || m_Clip == null)
+                {
+                    return false;
+                }
+                return m_Loop || Time.time <= m_StartTime + m_Clip.length;
+            }
+        }
+
+        public void Play()
+        {
+            if (m_Clip == null)
+            {
+                return;
+            }
+            m_Playing = true;
+            m_Paused = false;
+            m_StartTime = Time.time;
+            playCount++;
+        }
+
+        public void Stop()
+        {
+            m_Playing = false;
+            m_Paused = false;
+        }
+
+        public void Pause()
+        {
+            if (m_Playing && !m_Paused)
+            {
+                m_Paused = true;
+                m_PauseTime = Time.time;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (m_Paused)
+            {
+                m_Paused = false;
+                m_StartTime += Time.time - m_PauseTime;
+            }
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            PlayOneShot(clip, 1f);
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null)
+            {
+                return;
+            }
+            lastOneShot = clip;
+            oneShotCount++;
+        }
+    }
+}
