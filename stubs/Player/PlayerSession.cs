@@ -126,7 +126,7 @@ namespace HeadlessPlayer
         {
             if (!t.gameObject.activeSelf) return;
             var path = parentPath.Length == 0 ? t.name : parentPath + "/" + t.name;
-            if ((path == suffix || path.EndsWith("/" + suffix)) && (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null))
+            if ((path.Equals(suffix, StringComparison.OrdinalIgnoreCase) || path.EndsWith("/" + suffix, StringComparison.OrdinalIgnoreCase)) && (t.GetComponent<Button>() != null || t.GetComponent<Toggle>() != null))
                 matches.Add(t.gameObject);
             for (var i = 0; i < t.childCount; i++)
                 Collect(t.GetChild(i), path, suffix, matches);
