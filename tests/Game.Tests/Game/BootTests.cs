@@ -17,7 +17,7 @@ namespace Game.Tests.GameTests
             Assert.False(game.Data.useHorde);
             Assert.NotNull(game.Panel);
             Assert.Contains("Main/Background sprite=bg_alliance", game.Screen());
-            // ga: the tab buttons take the faction's colours
+            // The tab buttons take the faction's colours
             Assert.Equal(game.Panel.allianceColor[0], game.Panel.buttonInfo[0].button.colors.normalColor);
             Assert.Equal(game.Panel.allianceColor[1], game.Panel.buttonInfo[4].hightlight.color);
             Assert.NotEqual(game.Panel.hordeColor[0], game.Panel.allianceColor[0]);

@@ -252,5 +252,14 @@ namespace Game.Tests.GameTests
             Assert.Equal(1, data.relics[5001]);
             Assert.Equal(0, data.relics[5003]);
         }
+
+        [Fact]
+        public void G28_ChineseSystemLanguageBootsInChinese()
+        {
+            var game = new GameBoot(null, SystemLanguage.ChineseSimplified);
+            Assert.Contains("StartupPanel(Clone)/Label text=\"选择你的阵营\"", game.Screen());
+            game.Run("click Horde", "wait 0.5");
+            Assert.Contains("BossInfo/Level text=\"首领 1级\"", game.Screen());
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Game.Tests.GameTests
         public MainPanel Panel { get { return GameLogic.Instance<Main>().mainPanel; } }
 
         /// <summary>Starts the game; a new save folder unless one is given. Stand-in lines go to Output.</summary>
-        public GameBoot(string saveDir = null)
+        public GameBoot(string saveDir = null, SystemLanguage language = SystemLanguage.English)
         {
             Input.simulatedTouches.Clear();
             EngineLoop.Reset();
@@ -32,7 +32,7 @@ namespace Game.Tests.GameTests
             ((Dictionary<string, Dictionary<int, ProtoFace>>)typeof(ExcelReader)
                 .GetField("mDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             Application.platform = RuntimePlatform.Android;
-            Application.systemLanguage = SystemLanguage.English;
+            Application.systemLanguage = language;
             UnityEngine.Random.InitState(7);
             SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Console.SetOut(Output);
