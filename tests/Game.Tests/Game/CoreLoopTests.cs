@@ -13,7 +13,6 @@ namespace Game.Tests.GameTests
         static BuildingProto Hero(int key) { return ExcelReader.Get<BuildingProto>("BuildingProto", key); }
         static UpgradeProto Upgrade(int key) { return ExcelReader.Get<UpgradeProto>("UpgradeProto", key); }
         static double BossHp(int lv) { return 100000.0 * Math.Pow(1.832, lv - 1); }
-        static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
 
         [Fact]
         public void G3_TapOnBossPaysClickAndHurtsBoss()
@@ -105,7 +104,7 @@ namespace Game.Tests.GameTests
         {
             var game = GameBoot.NewGame();
             game.Run("pause", "resume");
-            Assert.Equal(0, Count(game.Printed, "[Notification] #"));
+            Assert.Equal(0, GameBoot.Count(game.Printed, "[Notification] #"));
 
             game.Data.AddBuilding(Hero(1001));
             game.Data.dailyChestTime = DateTime.Now.Ticks;

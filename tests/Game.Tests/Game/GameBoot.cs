@@ -69,5 +69,10 @@ namespace Game.Tests.GameTests
         }
 
         public string Printed { get { return Output.ToString(); } }
+
+        public static int Count(string text, string part)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(text, System.Text.RegularExpressions.Regex.Escape(part)).Count;
+        }
     }
 }

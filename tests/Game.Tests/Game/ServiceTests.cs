@@ -3,7 +3,6 @@
 // the share reward window, the rate-us conditions and the interstitial cooldown and gate.
 using System;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using GameKit.Base;
 using UnityEngine;
 using Xunit;
@@ -18,11 +17,6 @@ namespace Game.Tests.GameTests
             for (var i = 0; i < count; i++) game.Data.AddBuilding(ExcelReader.Get<BuildingProto>("BuildingProto", hero));
             game.Run("wait 0.1");
             return game;
-        }
-
-        static int Count(string text, string part)
-        {
-            return Regex.Matches(text, Regex.Escape(part)).Count;
         }
 
         /// <summary>Seeds Random so that the next close of a frame rolls an interstitial (below 30) or rate us.</summary>
@@ -50,8 +44,8 @@ namespace Game.Tests.GameTests
             Assert.Contains("Frame/Name text=\"Store\"", screen);
             Assert.Contains("ExchangeItem(Clone)/Name text=\"2 hours of gold\"", screen);
             Assert.Contains("ExchangeItem(Clone)/Amount text=\"+7,200.00\"", screen);
-            Assert.Equal(3, Count(screen, "ExchangeItem(Clone)/BuyBtn/Price"));
-            Assert.Equal(6, Count(screen, "IapItem(Clone)/BuyBtn/Price text=\"$0.99\""));
+            Assert.Equal(3, GameBoot.Count(screen, "ExchangeItem(Clone)/BuyBtn/Price"));
+            Assert.Equal(6, GameBoot.Count(screen, "IapItem(Clone)/BuyBtn/Price text=\"$0.99\""));
 
             var bank = game.Data.brainsInBank;
             game.Run("click ExchangeItem(Clone)/BuyBtn");
@@ -113,7 +107,7 @@ namespace Game.Tests.GameTests
             game.Run("wait 31", "click RankBtn");
             var screen = game.Screen();
             Assert.Contains("Frame/Name text=\"Leaderboard\"", screen);
-            Assert.Equal(1, Count(screen, "FriendItem(Clone)/Rank text=\"#1\""));
+            Assert.Equal(1, GameBoot.Count(screen, "FriendItem(Clone)/Rank text=\"#1\""));
             Assert.Contains("FriendItem(Clone)/Name text=\"Local Player\"", screen);
             Assert.Contains("FriendItem(Clone)/Score text=\"5.00\"", screen);
         }
@@ -178,7 +172,7 @@ namespace Game.Tests.GameTests
             Assert.Equal(1, game.Data.token);
 
             game.Run("click Card(Clone)/ConfirmBtn", "click StatisticBtn", "wait 0.2", "click Options(Clone)/ShareBtn", "wait 0.1");
-            Assert.Equal(3, Count(game.Printed, "[Share] "));
+            Assert.Equal(3, GameBoot.Count(game.Printed, "[Share] "));
         }
 
         [Fact]
@@ -262,13 +256,13 @@ namespace Game.Tests.GameTests
             foreach (var (secondsAgo, gate, shown) in cases) {
                 AdsTime(DateTime.Now.AddSeconds(-secondsAgo));
                 ads.showInterstitial = gate;
-                var before = Count(game.Printed, "[Ad] ");
+                var before = GameBoot.Count(game.Printed, "[Ad] ");
                 ads.ShowInterstitial();
-                Assert.Equal(shown, Count(game.Printed, "[Ad] ") - before);
+                Assert.Equal(shown, GameBoot.Count(game.Printed, "[Ad] ") - before);
             }
-            var shownOnce = Count(game.Printed, "[Ad] ");
+            var shownOnce = GameBoot.Count(game.Printed, "[Ad] ");
             ads.ShowInterstitial();
-            Assert.Equal(shownOnce, Count(game.Printed, "[Ad] "));
+            Assert.Equal(shownOnce, GameBoot.Count(game.Printed, "[Ad] "));
         }
     }
 }
