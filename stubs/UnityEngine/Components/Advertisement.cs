@@ -14,7 +14,6 @@ namespace UnityEngine.Advertisements
     public class ShowOptions
     {
         public Action<ShowResult> resultCallback { get; set; }
-        public string gamerSid { get; set; }
     }
 
     public static class Advertisement
@@ -25,11 +24,6 @@ namespace UnityEngine.Advertisements
         public static bool isInitialized { get; private set; }
 
         public static void Initialize(string gameId)
-        {
-            Initialize(gameId, false);
-        }
-
-        public static void Initialize(string gameId, bool testMode)
         {
             isInitialized = true;
         }
@@ -47,16 +41,6 @@ namespace UnityEngine.Advertisements
         public static void Show()
         {
             Show(null, null);
-        }
-
-        public static void Show(string placementId)
-        {
-            Show(placementId, null);
-        }
-
-        public static void Show(ShowOptions options)
-        {
-            Show(null, options);
         }
 
         public static void Show(string placementId, ShowOptions options)

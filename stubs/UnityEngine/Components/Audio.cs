@@ -16,16 +16,8 @@ namespace UnityEngine
         private AudioClip m_Clip;
         [SerializeField]
         private bool m_Loop;
-        [SerializeField]
-        private float m_Volume = 1f;
-        [SerializeField]
-        private bool m_Mute;
-        [SerializeField]
-        private bool m_PlayOnAwake = true;
 
-        // What was played: Play calls and PlayOneShot calls with their last clip.
-        [NonSerialized]
-        public int playCount;
+        // What was played: PlayOneShot calls with their last clip.
         [NonSerialized]
         public int oneShotCount;
         [NonSerialized]
@@ -52,24 +44,6 @@ namespace UnityEngine
             set { m_Loop = value; }
         }
 
-        public float volume
-        {
-            get { return m_Volume; }
-            set { m_Volume = value < 0f ? 0f : (value > 1f ? 1f : value); }
-        }
-
-        public bool mute
-        {
-            get { return m_Mute; }
-            set { m_Mute = value; }
-        }
-
-        public bool playOnAwake
-        {
-            get { return m_PlayOnAwake; }
-            set { m_PlayOnAwake = value; }
-        }
-
         public bool isPlaying
         {
             get
@@ -91,7 +65,6 @@ namespace UnityEngine
             m_Playing = true;
             m_Paused = false;
             m_StartTime = Time.time;
-            playCount++;
         }
 
         public void Stop()
@@ -119,11 +92,6 @@ namespace UnityEngine
         }
 
         public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             if (clip == null)
             {

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Application and UnityEngine.Screen: platform facts a test may
-// set (Android, English, reachable by default), the data folders, Quit (through EngineLoop.Quit)
-// and the log callback; a fixed 1920x1080 screen.
+// set (Android, English, reachable by default), the data folders, Quit (through EngineLoop.Quit);
+// a fixed 1920x1080 screen.
 using System;
 using System.IO;
 
@@ -8,31 +8,20 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "GameSave");
         public static int targetFrameRate { get; set; } = -1;
         public static string productName { get; set; } = "Game";
         public static string companyName { get; set; } = "Studio";
-        public static string version { get; set; } = "1.0";
 
         // OnApplicationQuit goes to every object, then the player ends.
         public static void Quit() { EngineLoop.Quit(); }
 
         public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-        }
     }
 
     public static class Screen

@@ -16,7 +16,7 @@ namespace UnityEngine
         const int MaxDepth = 10;
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, bool hasPose, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
         {
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var source = original as GameObject ?? (original as Component)?.m_GameObject;
@@ -40,10 +40,6 @@ namespace UnityEngine
                 rt.m_LocalScale = st.lossyScale;
             }
             if (parent is not null) rt.SetParent(parent, worldStays);
-            if (hasPose) {
-                rt.position = position;
-                rt.rotation = rotation;
-            }
             if (root.m_Transform.m_Parent is null || root.m_Transform.m_Parent.m_GameObject.m_IsLive)
                 GameObject.GoLive(new[] { root });
             return original is GameObject ? root : map[original];

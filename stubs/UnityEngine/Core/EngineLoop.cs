@@ -36,8 +36,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, double>> s_PendingDestroys = new List<KeyValuePair<Object, double>>();
         static string s_PendingScene;
         static LoadSceneMode s_PendingMode;
-        static AsyncOperation s_PendingOperation;
-        internal static string s_ActiveScene = "";
         static bool s_Quitting;
 
         public static void Step()
@@ -60,11 +58,8 @@ namespace UnityEngine
             RunDestroys();
             if (s_PendingScene != null) {
                 string scene = s_PendingScene;
-                var op = s_PendingOperation;
                 s_PendingScene = null;
-                s_PendingOperation = null;
                 LoadSceneNow(scene, s_PendingMode);
-                if (op != null) op.m_Done = true;
             }
             Input.EndFrame();
         }
@@ -105,8 +100,6 @@ namespace UnityEngine
             s_Invokes.Clear();
             s_PendingDestroys.Clear();
             s_PendingScene = null;
-            s_PendingOperation = null;
-            s_ActiveScene = "";
             s_Dirty = false;
             hasQuit = false;
             s_Quitting = false;
@@ -178,20 +171,6 @@ namespace UnityEngine
             s_Invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.s_Time + time, repeat = repeat });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (var i in s_Invokes)
-                if (ReferenceEquals(i.owner, owner) && (method == null || i.method == method)) i.cancelled = true;
-            s_Dirty = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (var i in s_Invokes)
-                if (!i.cancelled && ReferenceEquals(i.owner, owner) && (method == null || i.method == method)) return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             foreach (var i in s_Invokes.ToArray()) {
@@ -238,8 +217,6 @@ namespace UnityEngine
                     co.m_Wait = Coroutine.Wait.EndOfFrame;
                 } else if (y is Coroutine) {
                     co.m_Wait = Coroutine.Wait.Coroutine;
-                } else if (y is AsyncOperation) {
-                    co.m_Wait = Coroutine.Wait.Operation;
                 } else {
                     co.m_Wait = Coroutine.Wait.Frame;
                 }
@@ -261,7 +238,6 @@ namespace UnityEngine
             case Coroutine.Wait.Seconds: return Time.s_Time + Epsilon >= co.m_ResumeTime;
             case Coroutine.Wait.EndOfFrame: return false;
             case Coroutine.Wait.Coroutine: return ((Coroutine)co.m_WaitFor).m_Done;
-            case Coroutine.Wait.Operation: return ((AsyncOperation)co.m_WaitFor).m_Done;
             default: return true;
             }
         }
@@ -341,12 +317,10 @@ namespace UnityEngine
 
         // ---- Scenes ----
 
-        internal static AsyncOperation RequestScene(string name, LoadSceneMode mode)
+        internal static void RequestScene(string name, LoadSceneMode mode)
         {
             s_PendingScene = name;
             s_PendingMode = mode;
-            s_PendingOperation = new AsyncOperation();
-            return s_PendingOperation;
         }
 
         static void LoadSceneNow(string name, LoadSceneMode mode)
@@ -354,7 +328,6 @@ namespace UnityEngine
             if (mode == LoadSceneMode.Single)
                 foreach (var root in GetRoots())
                     if (!root.m_DontDestroyOnLoad) DestroyNow(root);
-            s_ActiveScene = name;
             ViewLoader.LoadScene(name);
         }
     }
@@ -405,16 +378,16 @@ namespace UnityEngine
             return m == null ? null : Invoke(target, m, null);
         }
 
-        internal static void SendToObjects(IList<GameObject> objects, string name, object value, SendMessageOptions options)
+        internal static void SendToObjects(IList<GameObject> objects, string name, SendMessageOptions options)
         {
             bool received = false;
             foreach (var go in objects)
                 foreach (var c in go.m_Components.ToArray()) {
                     if (c is not Behaviour b || b.m_Destroyed) continue;
-                    var m = Find(b.GetType(), name, value != null);
+                    var m = Find(b.GetType(), name, false);
                     if (m == null) continue;
                     received = true;
-                    Invoke(b, m, value);
+                    Invoke(b, m, null);
                 }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + name + " has no receiver!");

@@ -24,14 +24,7 @@ namespace UnityEngine
         internal bool m_DontDestroyOnLoad;
         string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         // An asset root (isAsset) is not live: no messages, no frames, not found by FindObjectsOfType.
         internal GameObject(string name, bool isAsset)
@@ -50,7 +43,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public int layer { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
         public bool activeSelf { get { return m_ActiveSelf; } }
 
         public bool activeInHierarchy
@@ -186,34 +178,22 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return Cast<T>(GetComponents(typeof(T))); }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        public Component GetComponentInChildren(Type type)
         {
-            var all = GetComponentsInChildren(type, includeInactive);
+            var all = GetComponentsInChildren(type);
             return all.Length > 0 ? all[0] : null;
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentInChildren(typeof(T), includeInactive) is T t ? t : default(T); }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren(typeof(T)) is T t ? t : default(T); }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        public Component[] GetComponentsInChildren(Type type)
         {
             var objects = Collect(this);
-            if (!includeInactive) objects.RemoveAll(g => !g.activeInHierarchy);
+            objects.RemoveAll(g => !g.activeInHierarchy);
             return Gather(type, objects).ToArray();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = m_Transform; t is not null; t = t.m_Parent) {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                var c = t.m_GameObject.GetComponent(type);
-                if (c is not null) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInParent<T>() { return GetComponentInParent(typeof(T)) is T t ? t : default(T); }
+        public T[] GetComponentsInChildren<T>() { return Cast<T>(GetComponentsInChildren(typeof(T))); }
 
         static List<Component> Gather(Type type, IEnumerable<GameObject> objects)
         {
@@ -232,31 +212,17 @@ namespace UnityEngine
         }
 
         // SendMessage reaches every behaviour of this object that has the method, public or private.
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName)
         {
-            Messages.SendToObjects(new[] { this }, methodName, value, options);
+            Messages.SendToObjects(new[] { this }, methodName, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
         // BroadcastMessage: this object and its active descendants.
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             var objects = Collect(this);
             objects.RemoveAll(g => !g.activeInHierarchy);
-            Messages.SendToObjects(objects, methodName, value, options);
+            Messages.SendToObjects(objects, methodName, options);
         }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        // SendMessageUpwards: this object and its ancestors.
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var objects = new List<GameObject>();
-            for (var t = m_Transform; t is not null; t = t.m_Parent) objects.Add(t.m_GameObject);
-            Messages.SendToObjects(objects, methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
     }
 }

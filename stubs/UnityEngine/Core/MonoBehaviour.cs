@@ -1,44 +1,25 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour and the yield instructions: coroutines (run by
-// EngineLoop: null, WaitForSeconds, WaitForEndOfFrame, nested IEnumerator, Coroutine,
-// AsyncOperation, CustomYieldInstruction) and Invoke/InvokeRepeating by method name.
+// EngineLoop: null, WaitForSeconds, WaitForEndOfFrame, nested IEnumerator, Coroutine) and
+// Invoke/InvokeRepeating by method name.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public class AsyncOperation : YieldInstruction
+    public sealed class Coroutine
     {
-        internal bool m_Done;
-        public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
-    }
-
-    // Yielded as an IEnumerator: the coroutine waits while keepWaiting is true.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal enum Wait { Frame, Seconds, EndOfFrame, Coroutine, Operation }
+        internal enum Wait { Frame, Seconds, EndOfFrame, Coroutine }
 
         internal MonoBehaviour m_Owner;
         internal string m_MethodName;       // set when started by name
-        internal IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal Wait m_Wait;
@@ -55,12 +36,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var method = Messages.Find(GetType(), methodName, value != null);
-            var routine = method == null ? null : Messages.Invoke(this, method, value) as IEnumerator;
+            var method = Messages.Find(GetType(), methodName, false);
+            var routine = method == null ? null : Messages.Invoke(this, method, null) as IEnumerator;
             if (routine == null) {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
@@ -75,7 +54,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = this, m_MethodName = methodName, m_Routine = routine };
+            var co = new Coroutine { m_Owner = this, m_MethodName = methodName };
             co.m_Stack.Push(routine);
             m_Coroutines.Add(co);
             EngineLoop.s_Coroutines.Add(co);
@@ -87,17 +66,6 @@ namespace UnityEngine
         {
             foreach (var co in m_Coroutines.ToArray())
                 if (co.m_MethodName == methodName) EngineLoop.Finish(co);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in m_Coroutines.ToArray())
-                if (ReferenceEquals(co.m_Routine, routine)) EngineLoop.Finish(co);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.m_Owner, this)) EngineLoop.Finish(routine);
         }
 
         public void StopAllCoroutines()
@@ -114,13 +82,5 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
-
-        public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
-
-        public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
     }
 }

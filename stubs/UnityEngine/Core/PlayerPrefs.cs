@@ -3,7 +3,6 @@
 // later start with the same folder reads the earlier one's save. One line a key: type, key, value
 // separated by tabs, with \t \n \r \\ escaped.
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -38,33 +37,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, 's', defaultValue); }
         public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
-
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue)
-        {
-            return int.Parse(Get(key, 'i', defaultValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-        }
-        public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return float.Parse(Get(key, 'f', defaultValue.ToString("R", CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-        }
-        public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         public static void Save()
         {

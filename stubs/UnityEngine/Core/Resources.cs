@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (!s_Loaded.TryGetValue(path, out var list)) s_Loaded[path] = list = new List<Object>();
@@ -23,8 +21,6 @@ namespace UnityEngine
             if (Object.IsAlive(loaded)) list.Add(loaded);
             return loaded;
         }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -45,7 +41,7 @@ namespace UnityEngine
         }
 
         // Nothing is unloaded: assets stay cached.
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
+        public static void UnloadUnusedAssets() { }
 
         internal static void ClearCache()
         {

@@ -6,14 +6,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single = 0,
-        Additive = 1,
-    }
-
-    public struct Scene
-    {
-        internal string m_Name;
-        public string name { get { return m_Name; } }
-        public bool isLoaded { get { return !string.IsNullOrEmpty(m_Name); } }
     }
 
     public static class SceneManager
@@ -21,9 +13,5 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineLoop.RequestScene(sceneName, mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return EngineLoop.RequestScene(sceneName, LoadSceneMode.Single); }
-
-        public static Scene GetActiveScene() { return new Scene { m_Name = EngineLoop.s_ActiveScene }; }
     }
 }

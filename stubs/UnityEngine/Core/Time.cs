@@ -6,10 +6,8 @@ namespace UnityEngine
         internal static double s_Time;      // kept in double so long runs don't drift
 
         public static float time { get { return (float)s_Time; } }
-        public static float unscaledTime { get { return (float)s_Time; } }
         public static float realtimeSinceStartup { get { return (float)s_Time; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)

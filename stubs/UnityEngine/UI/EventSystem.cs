@@ -46,22 +46,13 @@ namespace UnityEngine.EventSystems
             return false;
         }
 
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
-        }
-
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
         }
     }
 
-    public abstract class BaseInputModule : UIBehaviour
-    {
-    }
-
-    public class StandaloneInputModule : BaseInputModule
+    public class StandaloneInputModule : UIBehaviour
     {
         [SerializeField]
         private bool m_ForceModuleActive;
@@ -71,10 +62,6 @@ namespace UnityEngine.EventSystems
             get { return m_ForceModuleActive; }
             set { m_ForceModuleActive = value; }
         }
-    }
-
-    public abstract class BaseRaycaster : UIBehaviour
-    {
     }
 
     public class PointerEventData
@@ -88,6 +75,5 @@ namespace UnityEngine.EventSystems
 
     public struct RaycastResult
     {
-        public GameObject gameObject;
     }
 }

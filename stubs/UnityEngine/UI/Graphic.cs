@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI graphics (Graphic, MaskableGraphic, Text, Image, RawImage): they keep what
+// Stand-in for Unity's UnityEngine.UI graphics (Graphic, Text, Image, RawImage): they keep what
 // they would draw (text, colour, sprite, fill, texture) and draw nothing.
 using UnityEngine.EventSystems;
 
@@ -22,31 +22,19 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField]
         private string m_Text = "";
-        [SerializeField]
-        private int m_FontSize = 14;
 
         public string text
         {
             get { return m_Text; }
             set { m_Text = value ?? ""; }
         }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField]
         private Sprite m_Sprite;
@@ -72,7 +60,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField]
         private Texture m_Texture;

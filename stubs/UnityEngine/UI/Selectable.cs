@@ -14,9 +14,6 @@ namespace UnityEngine.UI
         public Color normalColor;
         public Color highlightedColor;
         public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock
         {
@@ -26,10 +23,7 @@ namespace UnityEngine.UI
                 {
                     normalColor = new Color(1f, 1f, 1f, 1f),
                     highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-                    pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-                    disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
+                    pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f)
                 };
             }
         }
@@ -128,33 +122,6 @@ namespace UnityEngine.UI
         {
             get { return m_IsOn; }
             set { Set(value); }
-        }
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                if (m_Group != null)
-                {
-                    m_Group.UnregisterToggle(this);
-                }
-                m_Group = value;
-                if (m_Group != null && IsActive())
-                {
-                    m_Group.RegisterToggle(this);
-                    if (m_IsOn)
-                    {
-                        m_Group.NotifyToggleOn(this);
-                    }
-                }
-            }
-        }
-
-        // Sets the state without the group rule or onValueChanged (as the serialized value is loaded).
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            m_IsOn = value;
         }
 
         void OnEnable()

@@ -13,7 +13,6 @@ using System.Runtime.ExceptionServices;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class PersistentCall
@@ -33,23 +32,6 @@ namespace UnityEngine.Events
         {
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
-
-        public int GetPersistentEventCount()
-        {
-            return m_PersistentCalls.Count;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return m_PersistentCalls[index].target;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return m_PersistentCalls[index].methodName;
-        }
-
-        public abstract void RemoveAllListeners();
 
         protected void InvokePersistent(object[] args)
         {
@@ -167,7 +149,7 @@ namespace UnityEngine.Events
             m_Calls.RemoveAll(c => c.Equals(call));
         }
 
-        public override void RemoveAllListeners()
+        public void RemoveAllListeners()
         {
             m_Calls.Clear();
         }
@@ -185,31 +167,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        [NonSerialized]
-        private List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            m_Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Calls.RemoveAll(c => c.Equals(call));
-        }
-
-        public override void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
-            foreach (var call in m_Calls.ToArray())
-            {
-                call(arg0);
-            }
         }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public static Camera main
         {

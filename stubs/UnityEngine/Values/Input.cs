@@ -9,15 +9,13 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Home = 278, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        Escape = 27
     }
 
     public struct Touch
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
         public int tapCount;
     }
@@ -28,7 +26,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The touches of the current frame, in order. At the end of each frame a Began or Moved
-        /// touch becomes Stationary (deltaPosition zero) and an Ended or Canceled touch is removed,
+        /// touch becomes Stationary and an Ended or Canceled touch is removed,
         /// so a touch stays held until the host sets its phase to Ended.
         /// </summary>
         public static List<Touch> simulatedTouches = new List<Touch>();
@@ -40,7 +38,7 @@ namespace UnityEngine
         public static float simulatedWheel;
 
         static readonly HashSet<int> mouse = new HashSet<int>(), prevMouse = new HashSet<int>();
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         /// <summary>Presses (down=true) or releases a mouse button; it stays so until changed.</summary>
         public static void SimulateMouseButton(int button, bool down)
@@ -58,7 +56,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             prevMouse.Clear(); prevMouse.UnionWith(mouse);
-            prevKeys.Clear(); prevKeys.UnionWith(keys);
             simulatedWheel = 0f;
             for (int i = simulatedTouches.Count - 1; i >= 0; i--)
             {
@@ -69,7 +66,6 @@ namespace UnityEngine
                     continue;
                 }
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = Vector2.zero;
                 simulatedTouches[i] = t;
             }
         }
@@ -81,7 +77,7 @@ namespace UnityEngine
             simulatedMousePosition = Vector3.zero;
             simulatedWheel = 0f;
             mouse.Clear(); prevMouse.Clear();
-            keys.Clear(); prevKeys.Clear();
+            keys.Clear();
         }
 
         // ---- What scripts read ----
@@ -96,8 +92,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return !mouse.Contains(button) && prevMouse.Contains(button); }
 
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !prevKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && prevKeys.Contains(key); }
 
         /// <summary>"Mouse ScrollWheel" gives simulatedWheel; every other axis 0.</summary>
         public static float GetAxis(string axisName)

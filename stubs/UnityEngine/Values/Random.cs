@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Random: a seedable xorshift128 generator. Range(int, int)
-// excludes max, Range(float, float) and value include both ends. Seeded from the clock at start,
-// as Unity is; InitState(seed) (or setting seed) makes the sequence repeatable.
+// excludes max. Seeded from the clock at start, as Unity is; InitState(seed) makes the sequence repeatable.
 using System;
 
 namespace UnityEngine
@@ -8,23 +7,15 @@ namespace UnityEngine
     public static class Random
     {
         static uint s0, s1, s2, s3;
-        static int currentSeed;
 
         static Random() { InitState(Environment.TickCount); }
 
         public static void InitState(int seed)
         {
-            currentSeed = seed;
             s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;
             s2 = s1 * 1812433253u + 1u;
             s3 = s2 * 1812433253u + 1u;
-        }
-
-        public static int seed
-        {
-            get { return currentSeed; }
-            set { InitState(value); }
         }
 
         static uint NextUInt()
@@ -34,11 +25,6 @@ namespace UnityEngine
             s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
             return s3;
         }
-
-        /// <summary>A float in [0, 1], both ends included.</summary>
-        public static float value { get { return (NextUInt() & 0x7FFFFFu) / 8388607f; } }
-
-        public static float Range(float min, float max) { return min + (max - min) * value; }
 
         /// <summary>An int in [min, max); min when they are equal; in (max, min] when max is lower.</summary>
         public static int Range(int min, int max)

@@ -155,7 +155,7 @@ namespace Game.Tests.GameTests
             {
                 AndroidInAppPurchaseManager.SetPaidForTests(false);
             }
-            Assert.Contains("[Analytics] Transaction {productId=com.torrario.heroclicker.7007", game.Printed);
+            Assert.Contains("[Analytics] Transaction {productId=" + PaymentManager.Product07, game.Printed);
         }
 
         [Fact]
