@@ -9,7 +9,7 @@ public class AccountManager:Singleton<AccountManager>
 	public const string leaderboard_dps = "leaderboard_com.torrario.heroclicker.dps_rank";
 	public const string leaderboard_rebirth = "leaderboard_com.torrario.heroclicker.rebirth_rank";
 	public const string leaderboard_level = "leaderboard_com.torrario.heroclicker.level_rank";
-	public const string leaderboard_level_id = leaderboard_dps;
+	public const string leaderboard_level_id = leaderboard_level;
 	public GPScore myScore;
 	GPLeaderBoard loadedLeaderboard;
 	public void Init ()

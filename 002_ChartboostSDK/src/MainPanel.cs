@@ -111,7 +111,7 @@ public class MainPanel : MonoBehaviour
 		ShowSubMenu(true);
 		if (Singleton<PlayerData>.Instance.brainsOffline > 0) {
 			TimeSpan ts = Singleton<PlayerData>.Instance.timeOffline;
-			var str = string.Format (StringFormatEx.ToString(420058, PlayerData.language), ts.Hours, ts.Minutes, ts.Seconds,StringFormatEx.ToString(Singleton<PlayerData>.Instance.brainsOffline,2));
+			var str = string.Format (StringFormatEx.ToString(420058, PlayerData.language), (int)ts.TotalHours, ts.Minutes, ts.Seconds,StringFormatEx.ToString(Singleton<PlayerData>.Instance.brainsOffline,2));
 			MessagePanel.Reward (StringFormatEx.ToString(420057, PlayerData.language), string.Empty, str, StringFormatEx.ToString(420066, PlayerData.language), string.Empty, 6.0f);
 		}
 		//AD

@@ -684,7 +684,7 @@ public class PlayerData : Singleton<PlayerData>
         {
             CheckAchievementUnlock("MakeBrain");
             checkSocialInterval = 0;
-            AccountManager.Instance.ReportScore((long)buildingsOwned, "leaderboard_com.torrario.heroclicker.level_rank", 0);
+            AccountManager.Instance.ReportScore((long)buildingsOwned, "leaderboard_com.torrario.heroclicker.level_rank");
             AccountManager.Instance.ReportScore(brainsPerSecond, "leaderboard_com.torrario.heroclicker.dps_rank");
         }
         else
@@ -1599,7 +1599,7 @@ public class PlayerData : Singleton<PlayerData>
         rebornStarted = DateTime.Now;
         RecountBpsOnce();
         CheckAchievementUnlock("Rebirth");
-        AccountManager.Instance.ReportScore((long)rebornTimes, "leaderboard_com.torrario.heroclicker.rebirth_rank", 0);
+        AccountManager.Instance.ReportScore((long)rebornTimes, "leaderboard_com.torrario.heroclicker.rebirth_rank");
         AnalyticManager.Event("Reborn", rebornTimes);
         Save();
     }

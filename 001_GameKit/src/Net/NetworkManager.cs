@@ -186,12 +186,12 @@ namespace GameKit.Net
                 synMsg = msgCmd;
             }
           
-            socket.Send(msgCmd, msg);
             if (SocketState == NetworkState.STANDBY)
             {
                 SocketState = NetworkState.SENDING;
             }
-            else if (SocketState == NetworkState.DISCONNECT)
+            socket.Send(msgCmd, msg);
+            if (SocketState == NetworkState.DISCONNECT)
             {
                 Debugger.LogWarning("Socket已断开链接");
                 return false;
@@ -202,12 +202,12 @@ namespace GameKit.Net
 
         public bool Send(NetMessage msg)
         {
-            socket.Send(msg);
             if(SocketState == NetworkState.STANDBY)
             {
                 SocketState = NetworkState.SENDING;
             }
-            else if (SocketState == NetworkState.DISCONNECT)
+            socket.Send(msg);
+            if (SocketState == NetworkState.DISCONNECT)
             {
                 Debugger.LogWarning("Socket已断开链接");
                 return false;

@@ -58,7 +58,7 @@ namespace GameKit.UIExtensions
             bChange = false;
         }
 
-        void Start()
+        void OnEnable()
         {
             bChange = true;
         }

@@ -1,6 +1,7 @@
-// Stand-in for Unity's AudioSource and AudioClip: no sound. The source keeps its clip and settings and what it
-// was told to play; a non-looping clip counts as playing for its length (a clip of length 0 only in the frame
-// it started), a looping one until Stop or Pause.
+// Stand-in for Unity's AudioSource and AudioClip: no sound; Play and PlayOneShot print an "[Audio] clip"
+// line ("loop" after a looping clip's name). The source keeps its clip and settings; a non-looping clip
+// counts as playing for its length (a clip of length 0 only in the frame it started), a looping one until
+// Stop or Pause.
 using System;
 
 namespace UnityEngine
@@ -16,12 +17,6 @@ namespace UnityEngine
         private AudioClip m_Clip;
         [SerializeField]
         private bool m_Loop;
-
-        // What was played: PlayOneShot calls with their last clip.
-        [NonSerialized]
-        public int oneShotCount;
-        [NonSerialized]
-        public AudioClip lastOneShot;
 
         [NonSerialized]
         private bool m_Playing;
@@ -65,6 +60,7 @@ namespace UnityEngine
             m_Playing = true;
             m_Paused = false;
             m_StartTime = Time.time;
+            Console.WriteLine("[Audio] " + m_Clip.name + (m_Loop ? " loop" : ""));
         }
 
         public void Stop()
@@ -97,8 +93,7 @@ namespace UnityEngine
             {
                 return;
             }
-            lastOneShot = clip;
-            oneShotCount++;
+            Console.WriteLine("[Audio] " + clip.name);
         }
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for Unity's UnityEngine.Application and UnityEngine.Screen: platform facts a test may
-// set (Android, English, reachable by default), the data folders, Quit (through EngineLoop.Quit);
+// set (Android, reachable by default; the language from the host's UI culture, which LANG or
+// LC_ALL sets: Chinese for zh, else English), the data folders, Quit (through EngineLoop.Quit);
 // a fixed 1920x1080 screen.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -9,7 +11,8 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static SystemLanguage systemLanguage { get; set; } =
+            CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "zh" ? SystemLanguage.ChineseSimplified : SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }

@@ -80,15 +80,15 @@ namespace Game.Tests.GameTests
             Assert.StartsWith("6=", PlayerPrefs.GetString("save"));
             game.Run("resume", "quit");
 
-            // an hour away: the saved "last played" tick moves back an hour
+            // a day and an hour away: the saved "last played" tick moves back 25 hours
             var fields = PlayerPrefs.GetString("save").Split('=');
             var bank = double.Parse(fields[3]);
-            fields[2] = (long.Parse(fields[2]) - TimeSpan.TicksPerHour).ToString();
+            fields[2] = (long.Parse(fields[2]) - 25 * TimeSpan.TicksPerHour).ToString();
             PlayerPrefs.SetString("save", string.Join("=", fields));
 
             var again = new GameBoot(game.SaveDir);
             var data = again.Data;
-            Assert.InRange(data.timeOffline.TotalSeconds, 3600, 3610);
+            Assert.InRange(data.timeOffline.TotalSeconds, 90000, 90010);
             Assert.Equal(data.timeOffline.TotalSeconds, data.brainsOffline, 0.01);
             Assert.True(data.brainsInBank > bank + data.brainsOffline);
             Assert.Equal(4, data.token);
@@ -96,7 +96,7 @@ namespace Game.Tests.GameTests
             Assert.Equal(1, data.buildings[1001]);
             var screen = again.Screen();
             Assert.Contains("MessageReward(Clone)/Title text=\"Welcome back\"", screen);
-            Assert.Contains("text=\"Away 1h 0m", screen);
+            Assert.Contains("text=\"Away 25h 0m", screen);
         }
 
         [Fact]

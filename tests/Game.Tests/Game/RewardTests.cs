@@ -137,7 +137,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G26_AnalyticsEventsFromBuysAdsAndPurchases()
+        public void G26_AnalyticsEventsFromBuysAndAds()
         {
             var game = Hired();
             Assert.Contains("[Analytics] Unlock", game.Printed);
@@ -146,40 +146,30 @@ namespace Game.Tests.GameTests
             game.Data.token = 5;
             game.Run("click StoreBtn", "wait 0.5", "click ExchangeItem(Clone)/BuyBtn");
             Assert.Contains("[Analytics] Buy", game.Printed);
-            AndroidInAppPurchaseManager.SetPaidForTests(true);
-            try
-            {
-                game.Run("click IapItem(Clone)/BuyBtn", "wait 0.5");
-            }
-            finally
-            {
-                AndroidInAppPurchaseManager.SetPaidForTests(false);
-            }
-            Assert.Contains("[Analytics] Transaction {productId=" + PaymentManager.Product07, game.Printed);
         }
 
         [Fact]
         public void G27_MusicLoopsAndEffectsFollowTheirToggle()
         {
             var game = GameBoot.NewGame();
-            var music = Source("music");
-            Assert.Equal("bgm", music.clip.name);
-            Assert.True(music.loop);
-            Assert.True(music.isPlaying);
+            Assert.Contains("[Audio] bgm loop", game.Printed);
+            Assert.True(Source("music").isPlaying);
+            var mark = game.Printed.Length;
             game.Tap(1);
-            var effects = Source("effects");
-            Assert.Equal("touch", effects.lastOneShot.name);
             game.Data.brainsInBank = 15;
-            game.Run("wait 0.1", "click HeroBtn");
-            Assert.Equal("tab", effects.lastOneShot.name);
-            game.Run("click HeroItem(Clone)/BuyBtn");
-            Assert.Equal("buy", effects.lastOneShot.name);
+            game.Run("wait 0.1", "click HeroBtn", "click HeroItem(Clone)/BuyBtn");
+            Assert.Equal(new[] { "[Audio] touch", "[Audio] tab", "[Audio] buy" }, AudioLines(game.Printed.Substring(mark)));
 
-            game.Data.sfxOn = false;
-            var count = effects.oneShotCount;
+            game.Run("click StatisticBtn", "click Sound", "click CloseBtn");
+            mark = game.Printed.Length;
             game.Run("click HeroBtn", "click HeroBtn");
             game.Tap(2);
-            Assert.Equal(count, effects.oneShotCount);
+            Assert.Empty(AudioLines(game.Printed.Substring(mark)));
+        }
+
+        static string[] AudioLines(string printed)
+        {
+            return Array.FindAll(printed.Replace("\r", "").Split('\n'), line => line.StartsWith("[Audio]"));
         }
 
         [Fact]

@@ -68,6 +68,7 @@ namespace Game.Tests.GameTests
             Assert.Contains("[Billing] purchase " + PaymentManager.Product08 + " $0.99: paid", game.Printed);
             Assert.Equal(60, game.Data.token);
             Assert.Contains("[Dialog] Purchase complete: You got 60 gems.", game.Printed);
+            Assert.Contains("[Analytics] Transaction {productId=" + PaymentManager.Product08, game.Printed);
         }
 
         [Fact]
@@ -99,7 +100,7 @@ namespace Game.Tests.GameTests
         [Fact]
         public void G19_LeaderboardAroundOwnScoreOrNoScoreToast()
         {
-            var game = Earning(1002, 1);
+            var game = Earning(1002, 60);
             game.Run("click RankBtn");
             Assert.Contains("[Toast] No Score", game.Printed);
             Assert.DoesNotContain("FriendItem", game.Screen());
@@ -109,7 +110,8 @@ namespace Game.Tests.GameTests
             Assert.Contains("Frame/Name text=\"Leaderboard\"", screen);
             Assert.Equal(1, GameBoot.Count(screen, "FriendItem(Clone)/Rank text=\"#1\""));
             Assert.Contains("FriendItem(Clone)/Name text=\"Local Player\"", screen);
-            Assert.Contains("FriendItem(Clone)/Score text=\"5.00\"", screen);
+            // The level board: heroes owned.
+            Assert.Contains("FriendItem(Clone)/Score text=\"60.00\"", screen);
         }
 
         [Fact]

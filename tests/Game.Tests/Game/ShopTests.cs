@@ -172,7 +172,7 @@ namespace Game.Tests.GameTests
             Assert.Equal(2, data.GetMultiplier());
             Assert.True(data.achievementsUnlocked.ContainsKey(3051));
             Assert.Contains("achievement unlocked: achievement_3051", game.Printed);
-            Assert.Equal(1, GooglePlayManager.Instance.GetLeaderBoard(AccountManager.leaderboard_rebirth)
+            Assert.Equal(100, GooglePlayManager.Instance.GetLeaderBoard(AccountManager.leaderboard_rebirth)
                 .GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL).LongScore);
 
             Own(game, 1001);

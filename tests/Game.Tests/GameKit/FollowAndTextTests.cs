@@ -69,6 +69,13 @@ namespace Game.Tests.GameKitTests
             printer.Skip();
             Assert.Equal("Hello", label.text);
             Assert.False(printer.IsPrinting());
+
+            // Disabled and enabled again, it types the text again from the start.
+            printer.enabled = false;
+            Assert.Equal("", label.text);
+            printer.enabled = true;
+            EngineLoop.Step();
+            Assert.Equal("H", label.text);
         }
     }
 }

@@ -47,6 +47,12 @@ namespace Game.Tests.GameKitTests
                     Assert.Equal(0x0102, reply.GetShort());
                     Assert.False(net.needSyn);
                     Assert.Equal(NetworkState.STANDBY, net.SocketState);
+
+                    // An async send goes back to STANDBY once it has gone out.
+                    Assert.True(net.Send(NetworkManager.GenMsgWithType(8)));
+                    stream.ReadExactly(frame, 0, 4);
+                    Assert.Equal(new byte[] { 0, 4, 0, 8 }, frame[..4]);
+                    Kit.WaitFor(() => net.SocketState == NetworkState.STANDBY);
                 }
                 Kit.WaitFor(() => net.SocketState == NetworkState.DISCONNECT);
                 waits.Clear();
