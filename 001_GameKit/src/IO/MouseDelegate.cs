@@ -3,7 +3,8 @@ using UnityEngine;
 namespace GameKit.IO
 {
     /// <summary>
-    /// Button indices follow Unity's Input mouse button numbers.
+    /// button holds one bit per Unity Input mouse button number (bit i for button i), so buttons
+    /// pressed together arrive in one call.
     /// </summary>
     public interface MouseDelegate
     {

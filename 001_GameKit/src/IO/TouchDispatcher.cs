@@ -15,9 +15,9 @@ namespace GameKit.IO
 			// With three or more touches, only the count is logged and no touch events are sent.
 			if(Input.touchCount > 2){
 				Debugger.Log(Input.touchCount);
-			}else if(Input.touchCount > 1){
-				// The phase of the second touch alone chooses the multi-touch event. The
-				// multi-touch calls do not check _delegate, so they throw if none is registered.
+			}else if(Input.touchCount > 1 && _delegate != null){
+				// The phase of the second touch alone chooses the multi-touch event. With no
+				// delegate, the single-touch branch below logs the missing registration.
 				switch(Input.touches[1].phase){
 				case TouchPhase.Began:
 					_delegate.OnMutiTouchBegin(Input.touches);
@@ -60,9 +60,9 @@ namespace GameKit.IO
 				}
 			}
 			
-			// On Android the Escape key is the back button. This runs on every frame the key is
-			// held, and it needs a registered delegate.
-			if(Input.GetKey(KeyCode.Escape)){
+			// On Android the Escape key is the back button. This runs once per press, and only with
+			// a registered delegate.
+			if(Input.GetKeyDown(KeyCode.Escape) && _delegate != null){
 				Debugger.Log("Application Quit");
 				_delegate.OnAndroidExit();
 			}

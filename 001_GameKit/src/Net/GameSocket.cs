@@ -61,7 +61,7 @@ namespace GameKit.Net
         }
         /// <summary>
         /// Clear runs before Shutdown, so callbacks that come in after this see a null socket and
-        /// IsConnected is false.
+        /// IsConnected is false. A socket that never connected is closed without a shutdown.
         /// </summary>
         public void Close(SocketShutdown how = SocketShutdown.Receive)
         {
@@ -69,9 +69,10 @@ namespace GameKit.Net
             {
                 Socket socket = this.mSocket;
                 this.Clear();
-                if (socket != null && socket.Connected)
+                if (socket != null)
                 {
-                    socket.Shutdown(how);
+                    if (socket.Connected)
+                        socket.Shutdown(how);
                     socket.Close();
                     Debugger.LogWarning("Socket Closed");
                 }
@@ -318,26 +319,37 @@ namespace GameKit.Net
         {
             PacketOut packetOut = ar.AsyncState as PacketOut;
             Socket socket = packetOut.socket;
-            if (socket.Connected)
+            try
             {
-                socket.EndSend(ar);
-                List<PacketOut> sends = this._send_list;
-                lock (sends)
+                if (socket.Connected)
                 {
-                    if (this._send_list.Contains(packetOut))
+                    socket.EndSend(ar);
+                    List<PacketOut> sends = this._send_list;
+                    lock (sends)
                     {
-                        this._send_list.Remove(packetOut);
+                        if (this._send_list.Contains(packetOut))
+                        {
+                            this._send_list.Remove(packetOut);
+                        }
+                    }
+                    this.ContinueSend();
+                    // OnSend fires only once the queue is fully drained, not after each frame.
+                    if (this.GetSendQueueSize() == 0)
+                    {
+                        this.sControl.OnSend();
+                    }
+                    else
+                    {
+                        Debugger.LogWarning("Socket GetSendQueueSize:"+ this.GetSendQueueSize());
                     }
                 }
-                this.ContinueSend();
-                // OnSend fires only once the queue is fully drained, not after each frame.
-                if (this.GetSendQueueSize() == 0)
+            }
+            catch (Exception ex)
+            {
+                // A socket already closed has reported its failure once.
+                if (!this.IsClosed)
                 {
-                    this.sControl.OnSend();
-                }
-                else
-                {
-                    Debugger.LogWarning("Socket GetSendQueueSize:"+ this.GetSendQueueSize());
+                    this.Error("OnSendCallback: " + ex.GetType() + "\n" + ex.StackTrace);
                 }
             }
         }

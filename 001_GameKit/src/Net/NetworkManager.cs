@@ -108,7 +108,7 @@ namespace GameKit.Net
 
         bool Reconnect()
         {
-            if (socket != null && socket.IsConnected)
+            if (socket != null)
             {
                 socket.Close(SocketShutdown.Both);
             }
@@ -131,7 +131,7 @@ namespace GameKit.Net
 
         public bool Connect(string ip, int port)
         {
-            if (socket != null && socket.IsConnected)
+            if (socket != null)
             {
                 socket.Close(SocketShutdown.Both);
             }
@@ -166,7 +166,7 @@ namespace GameKit.Net
         }
         public void Close()
         {
-            if (socket != null && socket.IsConnected)
+            if (socket != null)
             {
                 socket.Close(SocketShutdown.Both);
             }
@@ -176,12 +176,13 @@ namespace GameKit.Net
 
 
         /// <summary>
-        /// Send ignores the state and uses the socket as it is. A null socket throws here.
+        /// Send ignores the state and uses the socket as it is. A null socket throws here. An
+        /// asynchronous send keeps a wait for an earlier synchronous reply.
         /// </summary>
         public bool Send(short msgCmd, NetMessage msg, bool synchronous = true)
         {
-            needSyn = synchronous;
-            if (needSyn)
+            needSyn = synchronous || needSyn;
+            if (synchronous)
             {
                 synMsg = msgCmd;
             }

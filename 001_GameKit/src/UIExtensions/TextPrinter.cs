@@ -50,10 +50,13 @@ namespace GameKit.UIExtensions
         }
 
         /// <summary>
-        /// Disabling blanks the label, so re-enabling prints it again from the start.
+        /// Disabling stops the typing and blanks the label, so re-enabling prints it again from the
+        /// start.
         /// </summary>
         void OnDisable()
         {
+            StopCoroutine("IPrint");
+            bPrinting = false;
             mLabel.text = "";
             bChange = false;
         }

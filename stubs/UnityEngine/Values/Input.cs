@@ -38,7 +38,7 @@ namespace UnityEngine
         public static float simulatedWheel;
 
         static readonly HashSet<int> mouse = new HashSet<int>(), prevMouse = new HashSet<int>();
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>();
 
         /// <summary>Presses (down=true) or releases a mouse button; it stays so until changed.</summary>
         public static void SimulateMouseButton(int button, bool down)
@@ -56,6 +56,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             prevMouse.Clear(); prevMouse.UnionWith(mouse);
+            prevKeys.Clear(); prevKeys.UnionWith(keys);
             simulatedWheel = 0f;
             for (int i = simulatedTouches.Count - 1; i >= 0; i--)
             {
@@ -77,7 +78,7 @@ namespace UnityEngine
             simulatedMousePosition = Vector3.zero;
             simulatedWheel = 0f;
             mouse.Clear(); prevMouse.Clear();
-            keys.Clear();
+            keys.Clear(); prevKeys.Clear();
         }
 
         // ---- What scripts read ----
@@ -91,7 +92,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return mouse.Contains(button) && !prevMouse.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return !mouse.Contains(button) && prevMouse.Contains(button); }
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !prevKeys.Contains(key); }
 
         /// <summary>"Mouse ScrollWheel" gives simulatedWheel; every other axis 0.</summary>
         public static float GetAxis(string axisName)

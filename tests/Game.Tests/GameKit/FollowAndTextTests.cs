@@ -76,6 +76,12 @@ namespace Game.Tests.GameKitTests
             printer.enabled = true;
             EngineLoop.Step();
             Assert.Equal("H", label.text);
+
+            // Disabled while typing, it stops and the label stays blank.
+            printer.enabled = false;
+            EngineLoop.Run(1);
+            Assert.Equal("", label.text);
+            Assert.False(printer.IsPrinting());
         }
     }
 }

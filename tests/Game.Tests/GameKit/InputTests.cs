@@ -68,7 +68,7 @@ namespace Game.Tests.GameKitTests
 
             Kit.Touches();
             Input.SimulateKey(KeyCode.Escape, true);
-            EngineLoop.Step();
+            Kit.Frames(3);
             Input.SimulateKey(KeyCode.Escape, false);
             Assert.Equal(1, probe.exits);
         }
