@@ -12,6 +12,7 @@ public class AccountManager:Singleton<AccountManager>
 	public const string leaderboard_level_id = leaderboard_level;
 	public GPScore myScore;
 	GPLeaderBoard loadedLeaderboard;
+	string scoresLeaderboardId;
 	public void Init ()
 	{
 		// Handlers are registered before Connect so the connection result and player events are
@@ -119,12 +120,14 @@ public class AccountManager:Singleton<AccountManager>
 	}
 	/// <summary>
 	/// Fractional scores are sent as hundredths. Example: 12.345 is submitted as 1234. Values whose
-	/// hundredths would exceed long range are clamped first.
+	/// hundredths would reach long range are sent as long.MaxValue/100*100, clamped in whole numbers
+	/// because a double that large rounds past long range.
 	/// </summary>
 	public void ReportScore (double score, string leaderboardId) {
-		if (score * 100>long.MaxValue)
-			score=long.MaxValue/100;
-		GooglePlayManager.Instance.SubmitScore(leaderboardId,(long)(score*100));
+		long hundredths = (long)(score * 100);
+		if (score * 100>=long.MaxValue)
+			hundredths=long.MaxValue/100*100;
+		GooglePlayManager.Instance.SubmitScore(leaderboardId,hundredths);
 		
 	}
 
@@ -138,6 +141,7 @@ public class AccountManager:Singleton<AccountManager>
 	public void LoadScore(string leaderboardId,int maxResult,GPBoardTimeSpan timeSpan,GPCollectionType collection) {
 		// The preloader is hidden in OnScoresListLoaded only.
 		AndroidNativeUtility.ShowPreloader("Loading", "Please wait");
+		scoresLeaderboardId = leaderboardId;
 		GooglePlayManager.Instance.LoadPlayerCenteredScores (leaderboardId, timeSpan, collection,maxResult);
 	}
 	public void LeaderboardChallenge (string challengeMsg, string leaderboardId) {
@@ -250,7 +254,7 @@ public class AccountManager:Singleton<AccountManager>
 	void OnScoresListLoaded(GooglePlayResult res) {
 		AndroidNativeUtility.HidePreloader();
 		if(res.IsSucceeded) {
-			this.loadedLeaderboard=GooglePlayManager.Instance.GetLeaderBoard(leaderboard_level_id);
+			this.loadedLeaderboard=GooglePlayManager.Instance.GetLeaderBoard(scoresLeaderboardId);
 			GameLogic.Instance<Main>().mainPanel.OpenSocialRank(loadedLeaderboard);
 		}
 		

@@ -20,7 +20,7 @@ public class ContentItemGoods : ContentItemBase
 	private double mUnitPrice;
 
 	/// <summary>
-	/// Never returns 0, so items with equal prices have no fixed order.
+	/// Items with equal prices compare equal.
 	/// </summary>
 	public static int SortWithPrice(ContentItemGoods a, ContentItemGoods b)
 	{
@@ -28,7 +28,7 @@ public class ContentItemGoods : ContentItemBase
 		{
 			return -1;
 		}
-		return 1;
+		return a.mPrice > b.mPrice ? 1 : 0;
 	}
 
 	public static int SortWithUnitPrice(ContentItemGoods a, ContentItemGoods b)
@@ -37,7 +37,7 @@ public class ContentItemGoods : ContentItemBase
 		{
 			return -1;
 		}
-		return 1;
+		return a.mUnitPrice > b.mUnitPrice ? 1 : 0;
 	}
 
 	protected virtual void OnDisable()

@@ -54,13 +54,14 @@ public class ExcelReader
     }
 
     /// <summary>
-    /// Reads StreamingAssets/&lt;filename&gt;.cvx. The WebGL branch busy-waits on WWW because file
-    /// IO is not available there, so the frame blocks until the download finishes.
+    /// Reads StreamingAssets/&lt;filename&gt;.cvx. The WebGL and Android branch busy-waits on WWW
+    /// because the file is not on a plain file path there (on Android it lies inside the package),
+    /// so the frame blocks until the download finishes.
     /// </summary>
     public static void Load(string filename) {
         string path = Application.streamingAssetsPath + "/" + filename + ".cvx";
 
-        if (Application.platform == RuntimePlatform.WebGLPlayer) {
+        if (Application.platform == RuntimePlatform.WebGLPlayer || Application.platform == RuntimePlatform.Android) {
             var www = new WWW(path);
             while (!www.isDone) { }
             var buffer = www.bytes;
@@ -68,12 +69,12 @@ public class ExcelReader
             LoadFromList(list);
 
         } else {
-            // File.Open throws rather than returning null when the file is missing. The handle is
-            // never closed here.
+            // File.Open throws rather than returning null when the file is missing.
             var file = File.Open(path,FileMode.Open,FileAccess.Read);
             if (file!=null) {
                 var buffer = new byte[file.Length];
                 var readCount = file.Read(buffer, 0, buffer.Length);
+                file.Close();
                 Debug.LogFormat("{0} has read in {1}.", readCount, path);
                 var list = new List<byte>(buffer);
                 LoadFromList(list);

@@ -49,6 +49,10 @@ public class FriendItem : MonoBehaviour {
 
 	private void OnDisable()
 	{
+		if (this.mPlayer != null)
+		{
+			this.mPlayer.SmallPhotoLoaded -= OnPlayerPhotoLoaded;
+		}
 		if (this.challenge)
 		{
 			this.challenge.onClick.RemoveAllListeners();

@@ -47,8 +47,7 @@ public class MessagePanel : MonoBehaviour
         title.text = t;
         content.text = c;
         cancelText.text = no;
-        // Listeners are added on every Init, but only confirm's are cleared in OnDisable, so a
-        // recycled panel can accumulate cancel listeners.
+        // Listeners are added on every Init and cleared in OnDisable.
         cancel.onClick.AddListener(onCancel);
 
         if (string.IsNullOrEmpty(ok))
@@ -100,11 +99,15 @@ public class MessagePanel : MonoBehaviour
     void OnDisable()
     {
         // Runs for every MessagePanel disable, including plain messages, so a CardLight left open
-        // by a reward panel is recycled here too.
+        // by a reward panel is recycled here too, once.
         if (null != lightPanel)
+        {
             lightPanel.Recycle();
+            lightPanel = null;
+        }
 
         confirm.onClick.RemoveAllListeners();
+        cancel.onClick.RemoveAllListeners();
     }
 
     void OnConfirm()

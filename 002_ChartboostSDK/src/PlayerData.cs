@@ -337,9 +337,10 @@ public class PlayerData : Singleton<PlayerData>
         // must exist before any unlock check runs.
         InitAchievementInfo();
         InitUpgradeInfo();
-        // A device clock set backwards makes this negative, and the negative seconds flow into
-        // skill cooldowns and offline earnings unchanged.
+        // A device clock set backwards would make this negative; it counts as no time away.
         timeOffline = DateTime.Now - lastToday;
+        if (timeOffline < TimeSpan.Zero)
+            timeOffline = TimeSpan.Zero;
         float offlineSecond = (float)timeOffline.TotalSeconds;
         skillcd = new Dictionary<int, float>();
         buildingCount = int.Parse(data[index++]);
@@ -436,6 +437,8 @@ public class PlayerData : Singleton<PlayerData>
         InitAchievementInfo();
         InitUpgradeInfo();
         timeOffline = DateTime.Now - lastToday;
+        if (timeOffline < TimeSpan.Zero)
+            timeOffline = TimeSpan.Zero;
         float offlineSecond = (float)timeOffline.TotalSeconds;
         skillcd = new Dictionary<int, float>();
         buildingCount = int.Parse(data[index++]);

@@ -32,6 +32,7 @@ public class SocialManager : Singleton<SocialManager>
         tex.Apply();
 
         AndroidSocialGate.StartShareIntent("Share Intent", shareText, tex, string.Empty);
+        Destroy(tex);
         OnShareCallback(true);
     }
 }

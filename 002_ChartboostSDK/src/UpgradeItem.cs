@@ -196,8 +196,9 @@ public class UpgradeItem : ContentItemGoods
 	{
 		ShowCostEffectiveFlag (false);
 		Dictionary<int,ProtoFace> protoTable = ExcelReader.GetTable ("BuildingProto");
-		// Assumes unlockByBuild1 exists in the building table. Skill items reaching this line
-		// would throw.
+		// Skill items unlocked by no single building have nothing here to refresh.
+		if (!protoTable.ContainsKey (upgradeProto.unlockByBuild1))
+			return;
 		BuildingProto bProto = protoTable [upgradeProto.unlockByBuild1] as BuildingProto;
 		bool unlock = PlayerData.Instance.upgradesUnlocked [upgradeProto.key];
 		if (unlock) {
@@ -208,6 +209,7 @@ public class UpgradeItem : ContentItemGoods
 			// Must stay equal to the price formula in InitEquip and OnBuyMax, or the shown price
 			// and the charged price diverge.
 			price = upgradeProto.basePrice * 0.1f * System.Math.Pow (1.15, actived) * (PlayerData.Instance.rebornTimes +1);
+			amount = PlayerData.Instance.GetBpsByBuildings (bProto.key) * 0.01;
 		} else {
 			double bpsBefore = PlayerData.Instance.GetBpsByBuildings (bProto.key);
 			int count = PlayerData.Instance.buildings [bProto.key];

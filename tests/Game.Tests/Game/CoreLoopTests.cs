@@ -97,6 +97,16 @@ namespace Game.Tests.GameTests
             var screen = again.Screen();
             Assert.Contains("MessageReward(Clone)/Title text=\"Welcome back\"", screen);
             Assert.Contains("text=\"Away 25h 0m", screen);
+
+            // A clock set two hours back counts as no time away: nothing is taken from the bank.
+            again.Run("quit");
+            fields = PlayerPrefs.GetString("save").Split('=');
+            bank = double.Parse(fields[3]);
+            fields[2] = (long.Parse(fields[2]) + 2 * TimeSpan.TicksPerHour).ToString();
+            PlayerPrefs.SetString("save", string.Join("=", fields));
+            data = new GameBoot(game.SaveDir).Data;
+            Assert.Equal(TimeSpan.Zero, data.timeOffline);
+            Assert.True(data.brainsInBank >= bank);
         }
 
         [Fact]

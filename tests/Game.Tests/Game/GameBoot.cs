@@ -25,10 +25,7 @@ namespace Game.Tests.GameTests
             Input.simulatedTouches.Clear();
             EngineLoop.Reset();
             NativePopups.ResetForTests();
-            // One process is one run of the game: the data tables are loaded once a run, and
-            // ExcelReader leaves its file open (unshared) until the collector closes it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            // One process is one run of the game: the data tables are loaded once a run.
             ((Dictionary<string, Dictionary<int, ProtoFace>>)typeof(ExcelReader)
                 .GetField("mDic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             Application.platform = RuntimePlatform.Android;

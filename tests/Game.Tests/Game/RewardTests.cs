@@ -112,6 +112,19 @@ namespace Game.Tests.GameTests
             Assert.Contains("MessageReward(Clone)/Title text=\"Daily chest\"", screen);
             Assert.Contains("MessageReward(Clone)/Gold/Text text=\"+3,600.00\"", screen);
             Assert.Contains("DailyChestBtn/Time text=\"07:59:5", screen);
+
+            // The closed reward's light goes back to the pool once: the next card's light stays
+            // when a later message closes.
+            game.Data.brainsInBank = 1000;
+            game.Run("click MessageReward(Clone)/CancelBtn", "click HeroBtn", "click HeroItem(Clone)/BuyBtn[1]", "wait 1");
+            MessagePanel.CreateMsg("Note", "", "OK");
+            game.Run("click MessagePanel(Clone)/CancelBtn");
+            Assert.Contains("Card(Clone)/ConfirmBtn", game.Screen());
+            var lit = false;
+            foreach (Transform canvas in Singleton<UnityGuiManager>.Instance.transform)
+                foreach (Transform panel in canvas)
+                    lit |= panel.name == "CardLight(Clone)" && panel.gameObject.activeSelf;
+            Assert.True(lit);
         }
 
         [Fact]

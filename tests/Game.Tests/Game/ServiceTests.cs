@@ -112,6 +112,11 @@ namespace Game.Tests.GameTests
             Assert.Contains("FriendItem(Clone)/Name text=\"Local Player\"", screen);
             // The level board: heroes owned.
             Assert.Contains("FriendItem(Clone)/Score text=\"60.00\"", screen);
+
+            // Another board's scores open that board.
+            game.Run("click CloseBtn");
+            Singleton<AccountManager>.Instance.LoadScore(AccountManager.leaderboard_dps, 10, GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
+            Assert.Contains("FriendItem(Clone)/Score text=\"" + ((long)(game.Data.brainsPerSecond * 100) / 100D).ToString(2) + "\"", game.Screen());
         }
 
         [Fact]
