@@ -55,8 +55,8 @@ public class ExcelReader
 
     /// <summary>
     /// Reads StreamingAssets/&lt;filename&gt;.cvx. The WebGL and Android branch busy-waits on WWW
-    /// because the file is not on a plain file path there (on Android it lies inside the package),
-    /// so the frame blocks until the download finishes.
+    /// because the file is not on a plain file path there (on Android it lies inside the package).
+    /// The frame blocks until the download finishes, which WebGL's single thread cannot do meanwhile.
     /// </summary>
     public static void Load(string filename) {
         string path = Application.streamingAssetsPath + "/" + filename + ".cvx";
