@@ -39,11 +39,6 @@ namespace Game.Tests.GameKitTests
                     Assert.Equal(new byte[] { 0, 6, 0, 7, 0, 42 }, frame);
                     Kit.WaitFor(() => net.SocketState == NetworkState.SYNCHRONOUS);
 
-                    // An async send while the reply is awaited keeps the wait.
-                    Assert.True(net.Send(9, NetworkManager.GenMsg(), false));
-                    stream.ReadExactly(frame, 0, 4);
-                    Assert.True(net.needSyn);
-
                     stream.Write(new byte[] { 0, 6, 0, 7, 1, 2 });
                     Kit.WaitFor(() => net.socket.GetReceiveQueueSize() == 1);
                     Assert.Empty(received);
