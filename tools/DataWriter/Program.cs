@@ -20,8 +20,8 @@ static class Program
     static int Main(string[] args)
     {
         string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "..", ".."));
-        string source = args.Length > 0 ? args[0] : Path.Combine(root, "002_ChartboostSDK", "StreamingAssets", "DataSource");
-        string output = args.Length > 1 ? args[1] : Path.Combine(root, "002_ChartboostSDK", "StreamingAssets", "Data.cvx");
+        string source = args.Length > 0 ? args[0] : Path.Combine(root, "ChartboostSDK", "StreamingAssets", "DataSource");
+        string output = args.Length > 1 ? args[1] : Path.Combine(root, "ChartboostSDK", "StreamingAssets", "Data.cvx");
 
         var bytes = new List<byte>();
         var files = Directory.GetFiles(source, "*.tsv").OrderBy(f => f, StringComparer.Ordinal).ToArray();
