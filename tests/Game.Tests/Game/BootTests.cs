@@ -1,4 +1,4 @@
-// G1 and G2: boot, the faction choice on a first run, and a saved game that skips it.
+// Boot, the faction choice on a first run, and a saved game that skips it.
 using Xunit;
 
 namespace Game.Tests.GameTests
@@ -6,7 +6,7 @@ namespace Game.Tests.GameTests
     public class BootTests
     {
         [Fact]
-        public void G1_G2_FirstRunOffersFactionsAndSavedGameSkipsChoice()
+        public void FirstRunOffersFactionsAndSavedGameSkipsChoice()
         {
             var game = new GameBoot();
             var screen = game.Screen();

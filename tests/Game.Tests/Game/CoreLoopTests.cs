@@ -1,4 +1,4 @@
-// G3, G4, G15, G16, G25, G29: the core loop (taps, income, save and load, notifications, tips, FPS),
+// The core loop (taps, income, save and load, notifications, tips, FPS),
 // and the rules under it: the six save layouts, the income formula and boss levels.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace Game.Tests.GameTests
         static double BossHp(int lv) { return 100000.0 * Math.Pow(1.832, lv - 1); }
 
         [Fact]
-        public void G3_TapOnBossPaysClickAndHurtsBoss()
+        public void TapOnBossPaysClickAndHurtsBoss()
         {
             var game = GameBoot.NewGame();
             game.Data.AddBuilding(Hero(1001));
@@ -44,7 +44,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G4_IncomeFillsBankHurtsBossCountsBadgesAndReportsEvery30s()
+        public void IncomeFillsBankHurtsBossCountsBadgesAndReportsEvery30s()
         {
             var game = GameBoot.NewGame();
             game.Run("wait 2");
@@ -71,7 +71,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G15_LeavingSavesV6AndComingBackCreditsOfflineIncome()
+        public void LeavingSavesV6AndComingBackCreditsOfflineIncome()
         {
             var game = GameBoot.NewGame(false);
             game.Data.AddBuilding(Hero(1001));
@@ -110,7 +110,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G16_PauseWithIncomeSchedulesThreeNotificationsAndResumeCancels()
+        public void PauseWithIncomeSchedulesThreeNotificationsAndResumeCancels()
         {
             var game = GameBoot.NewGame();
             game.Run("pause", "resume");
@@ -127,7 +127,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G25_TipAfter10sThenEvery30sOnlyWithIncome()
+        public void TipAfter10sThenEvery30sOnlyWithIncome()
         {
             var game = GameBoot.NewGame();
             game.Run("wait 11");
@@ -149,7 +149,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G29_FpsReadoutUpdatesEachHalfSecond()
+        public void FpsReadoutUpdatesEachHalfSecond()
         {
             var game = GameBoot.NewGame();
             var fps = UnityEngine.Object.FindObjectOfType<FPSDetect>();
@@ -263,7 +263,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G28_ChineseSystemLanguageBootsInChinese()
+        public void ChineseSystemLanguageBootsInChinese()
         {
             var game = new GameBoot(null, SystemLanguage.ChineseSimplified);
             Assert.Contains("StartupPanel(Clone)/Label text=\"选择你的阵营\"", game.Screen());

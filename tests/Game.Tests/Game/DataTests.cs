@@ -1,4 +1,4 @@
-// G1 and G28: the shipped Data.cvx loads through ExcelReader, a new game starts on it, and texts and
+// The shipped Data.cvx loads through ExcelReader, a new game starts on it, and texts and
 // numbers follow the language and the scientific-notation option.
 using System.Globalization;
 using GameKit.Base;
@@ -10,7 +10,7 @@ namespace Game.Tests.GameTests
     public class DataTests
     {
         [Fact]
-        public void G28_DataLoadsAndTextsFollowLanguageAndNotation()
+        public void DataLoadsAndTextsFollowLanguageAndNotation()
         {
             EngineLoop.Reset();
             // ExcelReader's cache is static and a second Load of the same tables throws.

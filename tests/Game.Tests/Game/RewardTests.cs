@@ -1,4 +1,4 @@
-// G9-G13, G26, G27: options and statistics, achievements, treasure and daily chests, skill buffs,
+// Options and statistics, achievements, treasure and daily chests, skill buffs,
 // analytics and sound; then the rules they rest on: the weighted treasure pick, the skill
 // cooldowns (shared, own, saved across offline time) and the daily chest's 8-hour window.
 using System;
@@ -30,7 +30,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G9_StatisticsAndOptionToggles()
+        public void StatisticsAndOptionToggles()
         {
             var game = Hired();
             game.Data.brainsInBank = 5e6;
@@ -57,7 +57,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G10_AchievementsListUnlockedFirstAndPayOnce()
+        public void AchievementsListUnlockedFirstAndPayOnce()
         {
             var game = Hired();
             Assert.Equal(new[] { 3011 }, game.Data.achievementNew);
@@ -78,7 +78,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G11_TreasureFillsByTapsAndPaysIncome()
+        public void TreasureFillsByTapsAndPaysIncome()
         {
             var game = Hired();
             game.Run("click TreasureBtn");
@@ -98,7 +98,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G12_DailyChestPaysAnHourAndThreeTokens()
+        public void DailyChestPaysAnHourAndThreeTokens()
         {
             var game = Hired();
             game.Data.dailyChestTime = 0;
@@ -128,7 +128,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G13_SkillSlotsStartBuffs()
+        public void SkillSlotsStartBuffs()
         {
             var game = Hired();
             var bank = game.Data.brainsInBank;
@@ -150,7 +150,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G26_AnalyticsEventsFromBuysAndAds()
+        public void AnalyticsEventsFromBuysAndAds()
         {
             var game = Hired();
             Assert.Contains("[Analytics] Unlock", game.Printed);
@@ -162,7 +162,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G27_MusicLoopsAndEffectsFollowTheirToggle()
+        public void MusicLoopsAndEffectsFollowTheirToggle()
         {
             var game = GameBoot.NewGame();
             Assert.Contains("[Audio] bgm loop", game.Printed);

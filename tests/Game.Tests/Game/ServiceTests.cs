@@ -1,4 +1,4 @@
-// G17-G24: in-app store, newbie gift, leaderboard, sign-in and achievement sync, rate us,
+// In-app store, newbie gift, leaderboard, sign-in and achievement sync, rate us,
 // interstitial ad, share and the back button; then the rules they rest on: the exchange arithmetic,
 // the share reward window, the rate-us conditions and the interstitial cooldown and gate.
 using System;
@@ -35,7 +35,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G17_StoreListsExchangeAndPurchasesAndRefusesUnpaid()
+        public void StoreListsExchangeAndPurchasesAndRefusesUnpaid()
         {
             var game = Earning(1001, 1);
             game.Data.token = 5;
@@ -60,7 +60,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G17_PaidPurchaseUnlocksTokens()
+        public void PaidPurchaseUnlocksTokens()
         {
             var game = GameBoot.NewGame();
             AndroidInAppPurchaseManager.SetPaidForTests(true);
@@ -72,7 +72,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G18_NewbieGiftTimerOfferAndUnpaidPurchase()
+        public void NewbieGiftTimerOfferAndUnpaidPurchase()
         {
             var game = GameBoot.NewGame();
             Assert.Matches("NewbieGiftBtn/Time text=\"59:5\\d\"", game.Screen());
@@ -98,7 +98,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G19_LeaderboardAroundOwnScoreOrNoScoreToast()
+        public void LeaderboardAroundOwnScoreOrNoScoreToast()
         {
             var game = Earning(1002, 60);
             game.Run("click RankBtn");
@@ -120,7 +120,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G20_SignInAtStartReportsUnlockedAchievements()
+        public void SignInAtStartReportsUnlockedAchievements()
         {
             var first = Earning(1001, 1);
             Assert.True(first.Data.achievementsUnlocked.ContainsKey(3011));
@@ -135,7 +135,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G21_RateUsOnCloseWithHighIncome()
+        public void RateUsOnCloseWithHighIncome()
         {
             var game = Earning(1005, 40);
             Assert.True(game.Data.brainsPerSecond > 10000);
@@ -150,7 +150,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G22_InterstitialOnCloseAfterCooldownNotInStoreOrBoard()
+        public void InterstitialOnCloseAfterCooldownNotInStoreOrBoard()
         {
             var game = Earning(1001, 1);
             game.Run("wait 31"); // the own score is reported, so the leaderboard opens
@@ -168,7 +168,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G23_ShareFromCardAndOptions()
+        public void ShareFromCardAndOptions()
         {
             var game = GameBoot.NewGame();
             game.Data.brainsInBank = 15;
@@ -183,7 +183,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G24_BackSavesThenExitDialogQuitsOnYes()
+        public void BackSavesThenExitDialogQuitsOnYes()
         {
             var game = GameBoot.NewGame();
             game.Data.brainsInBank = 1234;

@@ -1,4 +1,4 @@
-// G5 hero store, G6 equipment, G7 skills, G8 relics, G14 rebirth, and the rules they rest on:
+// Hero store, equipment, skills, relics, rebirth, and the rules they rest on:
 // upgrade unlocks, buy max, best-value flags and price growth.
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G5_HeroStoreBuysFirstHeroAndShowsCard()
+        public void HeroStoreBuysFirstHeroAndShowsCard()
         {
             var game = GameBoot.NewGame();
             game.Tap(15);
@@ -61,7 +61,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G6_EquipmentUnlockLevelUpBuyMaxAndSortOrders()
+        public void EquipmentUnlockLevelUpBuyMaxAndSortOrders()
         {
             var game = GameBoot.NewGame();
             Own(game, 1001, 10);
@@ -98,7 +98,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G7_SkillBoughtOnceRaisesClickValue()
+        public void SkillBoughtOnceRaisesClickValue()
         {
             var game = GameBoot.NewGame();
             game.Tap(15);
@@ -120,7 +120,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G8_RelicUnlockedEarlyAndBoughtDoublesIncome()
+        public void RelicUnlockedEarlyAndBoughtDoublesIncome()
         {
             var game = GameBoot.NewGame();
             Own(game, 1001, 3);
@@ -147,7 +147,7 @@ namespace Game.Tests.GameTests
         }
 
         [Fact]
-        public void G14_RebirthResetsProgressAndMultipliesIncome()
+        public void RebirthResetsProgressAndMultipliesIncome()
         {
             var game = GameBoot.NewGame();
             foreach (var key in new[] { 1001, 1002, 1003, 1004 }) Own(game, key);

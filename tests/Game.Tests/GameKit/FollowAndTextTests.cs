@@ -1,4 +1,4 @@
-// K4 and K5: the camera followers and the typewriter text.
+// The camera followers and the typewriter text.
 using System.Reflection;
 using GameKit.Base;
 using GameKit.UIExtensions;
@@ -11,7 +11,7 @@ namespace Game.Tests.GameKitTests
     public class FollowAndTextTests
     {
         [Fact]
-        public void K4_CamerasMoveTowardTheirTargets()
+        public void CamerasMoveTowardTheirTargets()
         {
             Kit.Fresh();
             var target = new GameObject("target").transform;
@@ -49,7 +49,7 @@ namespace Game.Tests.GameKitTests
         }
 
         [Fact]
-        public void K5_TextPrinterTypesOneCharacterAtATimeAndSkipShowsAll()
+        public void TextPrinterTypesOneCharacterAtATimeAndSkipShowsAll()
         {
             Kit.Fresh();
             var go = new GameObject("label");

@@ -1,4 +1,4 @@
-// K6 and K7: the GUI manager with a panel from the shipped views, and singletons released at quit.
+// The GUI manager with a panel from the shipped views, and singletons released at quit.
 using GameKit.Base;
 using UnityEngine;
 using Xunit;
@@ -19,7 +19,7 @@ namespace Game.Tests.GameKitTests
         }
 
         [Fact]
-        public void K6_PanelsOpenReopenAutoRecycleCloseAndCreate()
+        public void PanelsOpenReopenAutoRecycleCloseAndCreate()
         {
             Kit.Fresh();
             var gui = Singleton<UnityGuiManager>.Instance;
@@ -70,7 +70,7 @@ namespace Game.Tests.GameKitTests
         }
 
         [Fact]
-        public void K7_SingletonsLiveUnderSingletonParentAndAreReleasedAtQuit()
+        public void SingletonsLiveUnderSingletonParentAndAreReleasedAtQuit()
         {
             Kit.Fresh();
             var probe = ReleaseProbe.Instance;

@@ -1,4 +1,4 @@
-// K2 and K3: gestures from the mouse on a desktop platform and from touches on Android, through
+// Gestures from the mouse on a desktop platform and from touches on Android, through
 // InputBase and GameKit's dispatchers.
 using GameKit.IO;
 using UnityEngine;
@@ -18,7 +18,7 @@ namespace Game.Tests.GameKitTests
         }
 
         [Fact]
-        public void K2_MouseGivesClickFlipMoveStayAndZoom()
+        public void MouseGivesClickFlipMoveStayAndZoom()
         {
             Kit.Fresh(RuntimePlatform.WindowsPlayer);
             var log = new GestureLog();
@@ -48,7 +48,7 @@ namespace Game.Tests.GameKitTests
         }
 
         [Fact]
-        public void K3_TouchesGiveGesturesAndEscapeExits()
+        public void TouchesGiveGesturesAndEscapeExits()
         {
             Kit.Fresh(RuntimePlatform.Android);
             var log = new GestureLog();

@@ -1,4 +1,4 @@
-// K1: GameKit's network client against a TCP server on 127.0.0.1 that the test opens.
+// GameKit's network client against a TCP server on 127.0.0.1 that the test opens.
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -11,7 +11,7 @@ namespace Game.Tests.GameKitTests
     public class NetworkTests
     {
         [Fact]
-        public void K1_FramesGoOutRepliesArriveOnUpdateAndAClosingServerDisconnects()
+        public void FramesGoOutRepliesArriveOnUpdateAndAClosingServerDisconnects()
         {
             Kit.Fresh();
             var server = new TcpListener(IPAddress.Loopback, 0);
