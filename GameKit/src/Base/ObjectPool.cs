@@ -33,7 +33,7 @@ namespace GameKit.Base
 				list.RemoveAt (0);
 			}
 			if (obj == null) {
-				obj = (GameObject)Instantiate (prefab, parent, false);
+				obj = Instantiate (prefab, parent, false);
 			} else {
 				obj.transform.SetParent (parent, false);
 			}

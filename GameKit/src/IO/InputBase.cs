@@ -23,7 +23,7 @@ namespace GameKit.IO
 		
 		Vector3 lastPosition;
 		Vector2 lastPoint;
-		float lastTimeMills;
+		float lastDownTime;
 		protected virtual void Awake () {  
 			// Mobile players use touch and every other platform uses the mouse, so only one
 			// dispatcher is ever wired up.
@@ -70,7 +70,7 @@ namespace GameKit.IO
 			lastPosition = MousePosition;
 			inputController.OnDown(MousePosition);
 
-			lastTimeMills = Time.realtimeSinceStartup;
+			lastDownTime = Time.realtimeSinceStartup;
 		}
 		public virtual void OnMouseButtonUp( int button,Vector3 MousePosition ){
 			if(inputController == null)	return;
@@ -78,8 +78,8 @@ namespace GameKit.IO
 			currentMouseBtn = button;
 			inputController.OnUp(MousePosition);
 			//计算拖动距离
-			if (Time.realtimeSinceStartup - lastTimeMills > ClickDelta) {
-				lastTimeMills = 0;
+			if (Time.realtimeSinceStartup - lastDownTime > ClickDelta) {
+				lastDownTime = 0;
 			}else{
 				float pixel = (MousePosition - lastPosition).sqrMagnitude;
 				if(pixel > SqrMovePixel){
@@ -102,7 +102,7 @@ namespace GameKit.IO
 			
 			currentMouseBtn = button;
 			
-			if (Time.realtimeSinceStartup - lastTimeMills > MoveDelta) {
+			if (Time.realtimeSinceStartup - lastDownTime > MoveDelta) {
 				float pixel = (MousePosition - lastPosition).sqrMagnitude;
 				if(pixel > SqrMovePixel){
 					inputController.OnMove(MousePosition,MousePosition - lastPosition,pixel);
@@ -129,7 +129,7 @@ namespace GameKit.IO
 			
 			lastPoint = touch.position;
 			inputController.OnDown(touch.position);
-			lastTimeMills = Time.realtimeSinceStartup;
+			lastDownTime = Time.realtimeSinceStartup;
 		}
 		
 		public virtual void OnTouchMoved(Touch touch)
@@ -138,7 +138,7 @@ namespace GameKit.IO
 			
 			// Touch moves are ignored until ClickDelta has passed since the touch began, unlike
 			// the mouse path, which waits MoveDelta.
-			if (Time.realtimeSinceStartup - lastTimeMills > ClickDelta) {
+			if (Time.realtimeSinceStartup - lastDownTime > ClickDelta) {
 				float pixel = (touch.position - lastPoint).sqrMagnitude;
 				if(pixel > SqrMovePixel){
 					inputController.OnMove(touch.position,touch.position - lastPoint,pixel);
@@ -153,7 +153,7 @@ namespace GameKit.IO
 		{
 			if(inputController == null)	return;
 			
-			if (Time.realtimeSinceStartup - lastTimeMills > ClickDelta) {
+			if (Time.realtimeSinceStartup - lastDownTime > ClickDelta) {
 				inputController.OnStay(touch.position);
 			}
 		}
@@ -164,8 +164,8 @@ namespace GameKit.IO
 			
 			inputController.OnUp(touch.position);
 			//计算拖动距离
-			if (Time.realtimeSinceStartup - lastTimeMills > ClickDelta) {
-				lastTimeMills = 0;
+			if (Time.realtimeSinceStartup - lastDownTime > ClickDelta) {
+				lastDownTime = 0;
 			}else{
 				float pixel = (touch.position - lastPoint).sqrMagnitude;
 				if(pixel > SqrMovePixel){

@@ -49,8 +49,7 @@ namespace GameKit.Net
             mSocket = null;
 
 
-            List<PacketOut> sends = this._send_list;
-            lock (sends)
+            lock (this._send_list)
             {
                 this._send_list.Clear();
             }
@@ -82,9 +81,9 @@ namespace GameKit.Net
             {
                 Debugger.LogWarning("Socket Shutdown\n" + ex.StackTrace);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Debugger.LogWarning(ex2.GetType() + "\n" + ex2.StackTrace);
+                Debugger.LogWarning(ex.GetType() + "\n" + ex.StackTrace);
             }
         }
 
@@ -105,13 +104,13 @@ namespace GameKit.Net
             {
                 this.Error("服务器地址解析错误\n" + ex.StackTrace);
             }
-            catch (SocketException ex2)
+            catch (SocketException ex)
             {
-                this.Error("SocketException:服务器连接失败\n" + ex2.StackTrace);
+                this.Error("SocketException:服务器连接失败\n" + ex.StackTrace);
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                this.Error(ex3.GetType() + "\n" + ex3.StackTrace);
+                this.Error(ex.GetType() + "\n" + ex.StackTrace);
             }
             return true;
         }
@@ -141,9 +140,7 @@ namespace GameKit.Net
         private void ContinueSend()
         {
             PacketOut packetOut = null;
-            List<PacketOut> sends = this._send_list;
-
-            lock (sends)
+            lock (this._send_list)
             {
                 if (this._send_list.Count == 0)
                 {                      
@@ -174,16 +171,14 @@ namespace GameKit.Net
 
         public int GetSendQueueSize()
         {
-            List<PacketOut> sends = this._send_list;
-            lock (sends)
+            lock (this._send_list)
             {
                 return this._send_list.Count;
             }
         }
         public int GetReceiveQueueSize()
         {
-            List<NetMessage> receives = this._receive_list;
-            lock (receives)
+            lock (this._receive_list)
             {
                 return this._receive_list.Count;
             }
@@ -195,13 +190,10 @@ namespace GameKit.Net
         /// </summary>
         public NetMessage GetMessage()
         {
-            List<NetMessage> receives = this._receive_list;
             NetMessage result = null;
-            List<NetMessage> obj = receives;
-            lock (obj)
+            lock (this._receive_list)
             {
-                bool flag2 = this._receive_list.Count > 0;
-                if (flag2)
+                if (this._receive_list.Count > 0)
                 {
                     result = this._receive_list[0];
                     this._receive_list.RemoveAt(0);
@@ -216,8 +208,7 @@ namespace GameKit.Net
         private void OnPack(byte[] data)
         {
             NetMessage netMessage = new NetMessage(data);
-            List<NetMessage> receives = this._receive_list;
-            lock (receives)
+            lock (this._receive_list)
             {
                 this._receive_list.Add(netMessage);
             }
@@ -239,9 +230,9 @@ namespace GameKit.Net
                 {
                     this.Error("OnConnectCallback: SocketException\n服务器连接失败\n" + err.StackTrace);
                 }
-                catch (Exception err2)
+                catch (Exception err)
                 {
-                    this.Error("OnConnectCallback: " + err2.GetType() + "\n" + err2.StackTrace);
+                    this.Error("OnConnectCallback: " + err.GetType() + "\n" + err.StackTrace);
                 }
             }
         }
@@ -251,12 +242,12 @@ namespace GameKit.Net
             {
                 if (this.IsConnected)
                 {
-                    int num = this.mSocket.EndReceive(ar);
-                    this._data_offset += num;
+                    int bytesRead = this.mSocket.EndReceive(ar);
+                    this._data_offset += bytesRead;
                     // Zero bytes read means the server closed the connection. The offset was
                     // already advanced, but the buffer is dropped on close, so that does not
                     // matter.
-                    if (num <= 0)
+                    if (bytesRead <= 0)
                     {
                         
                         this.Error("Close From Server.");
@@ -281,18 +272,18 @@ namespace GameKit.Net
                                     _data_buffer = nbs.ToArray();
                                 }
 
-                                int num6 = BitConverter.ToInt16(this._data_buffer, 0);
+                                int packLength = BitConverter.ToInt16(this._data_buffer, 0);
                                 // The length includes its own 2 bytes, so any value of 2 or less
                                 // (which includes negatives from a signed short) cannot hold a
                                 // body.
-                                if (num6 <= 2)
+                                if (packLength <= 2)
                                 {
-                                    this.Error("OnReceiveCallback: invalid packet length " + num6);
+                                    this.Error("OnReceiveCallback: invalid packet length " + packLength);
                                     return;
                                 }
                                 // Example: a length of 10 allocates 10 bytes and reads 8 more,
                                 // starting after the 2 header bytes already counted.
-                                this.ReadData(num6);
+                                this.ReadData(packLength);
                             }
                             else
                             {
@@ -305,13 +296,13 @@ namespace GameKit.Net
                 }
 
             }
-            catch (SocketException ex3)
+            catch (SocketException ex)
             {
-                this.Error("CheckIfThrowDelayedException\n" + ex3.StackTrace);
+                this.Error("CheckIfThrowDelayedException\n" + ex.StackTrace);
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                this.Error("OnReceiveCallback: " + ex4.GetType() + "\n" + ex4.StackTrace);
+                this.Error("OnReceiveCallback: " + ex.GetType() + "\n" + ex.StackTrace);
             }
         }
 
@@ -324,8 +315,7 @@ namespace GameKit.Net
                 if (socket.Connected)
                 {
                     socket.EndSend(ar);
-                    List<PacketOut> sends = this._send_list;
-                    lock (sends)
+                    lock (this._send_list)
                     {
                         if (this._send_list.Contains(packetOut))
                         {
@@ -388,18 +378,17 @@ namespace GameKit.Net
                     buff = buf,
                     socket = this.mSocket
                 };
-                int num = 0;
-                List<PacketOut> sends = this._send_list;
-                lock (sends)
+                int queueSize = 0;
+                lock (this._send_list)
                 {
                     this._send_list.Add(packetOut);
-                    num = this._send_list.Count;
+                    queueSize = this._send_list.Count;
                 }
                 // Past the limit the frame stays queued but no send is started here. The queue
                 // still drains from the send callback.
-                if (num > MAX_SEND_QUEUE)
+                if (queueSize > MAX_SEND_QUEUE)
                 {
-                    Debugger.LogWarning("Bigger MAX_SEND_QUEUE: " + num);
+                    Debugger.LogWarning("Bigger MAX_SEND_QUEUE: " + queueSize);
                     return;
                 }
                 this.ContinueSend();
