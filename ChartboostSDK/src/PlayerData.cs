@@ -280,8 +280,8 @@ public class PlayerData : Singleton<PlayerData>
         buildings = new Dictionary<int, int>();
         buildBrains = new Dictionary<int, double>();
         buildingsOwned = 0;                                             //All Building Counts
-        int buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        int count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int buildingID = int.Parse(data[index++]);                  //This Building ID
             int tempBuildingNum = int.Parse(data[index++]);             //Current This Building Count
@@ -291,16 +291,16 @@ public class PlayerData : Singleton<PlayerData>
             buildingsOwned += tempBuildingNum;
         }
         upgradesActived = new Dictionary<int, int>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int upgradeId = int.Parse(data[index++]);                   
             upgradesActived.Add(upgradeId, int.Parse(data[index++]));
         }
         achievementsUnlocked = new Dictionary<int, int>();
         achievementNew = new List<int>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int aId = int.Parse(data[index++]);
             achievementsUnlocked.Add(aId, int.Parse(data[index++]));
@@ -310,8 +310,8 @@ public class PlayerData : Singleton<PlayerData>
             }
         }
         relics = new Dictionary<int, int>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int rId = int.Parse(data[index++]);
             relics.Add(rId, int.Parse(data[index++]));
@@ -343,8 +343,8 @@ public class PlayerData : Singleton<PlayerData>
             timeOffline = TimeSpan.Zero;
         float offlineSecond = (float)timeOffline.TotalSeconds;
         skillcd = new Dictionary<int, float>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int skillId = int.Parse(data[index++]);
             // Saved cooldowns keep counting down while offline; a cooldown of 120 s after 200 s
@@ -394,8 +394,8 @@ public class PlayerData : Singleton<PlayerData>
         buildings = new Dictionary<int, int>();
         buildBrains = new Dictionary<int, double>();
         buildingsOwned = 0;                                             //All Building Counts
-        int buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        int count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int buildingID = int.Parse(data[index++]);                  //This Building ID
             int tempBuildingNum = int.Parse(data[index++]);             //Current This Building Count
@@ -405,16 +405,16 @@ public class PlayerData : Singleton<PlayerData>
             buildingsOwned += tempBuildingNum;
         }
         upgradesActived = new Dictionary<int, int>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int upgradeId = int.Parse(data[index++]);
             upgradesActived.Add(upgradeId, int.Parse(data[index++]));
         }
         achievementsUnlocked = new Dictionary<int, int>();
         achievementNew = new List<int>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int aId = int.Parse(data[index++]);            
             // V1 stored no seen state, so every loaded achievement is marked as new (value 0).
@@ -441,8 +441,8 @@ public class PlayerData : Singleton<PlayerData>
             timeOffline = TimeSpan.Zero;
         float offlineSecond = (float)timeOffline.TotalSeconds;
         skillcd = new Dictionary<int, float>();
-        buildingCount = int.Parse(data[index++]);
-        for (int i = 0; i < buildingCount; i++)
+        count = int.Parse(data[index++]);
+        for (int i = 0; i < count; i++)
         {
             int skillId = int.Parse(data[index++]);
             float deltaSecond = float.Parse(data[index++]) - offlineSecond;
@@ -643,9 +643,9 @@ public class PlayerData : Singleton<PlayerData>
         }
         if (brainsInBank < brainToUnlock && brainsPerSecond > 0)
         {
-            double deltaBrian = brainToUnlock - brainsInBank;
+            double deltaBrain = brainToUnlock - brainsInBank;
             // Seconds until the bank reaches that price at the current rate, ignoring any buff.
-            double second = deltaBrian / brainsPerSecond;
+            double second = deltaBrain / brainsPerSecond;
             if (isMin)
             {
                 NotificationManager.Instance.NotificationMessage(StringFormatEx.ToString(420048, language), DateTime.Now.AddSeconds(second));
@@ -664,9 +664,9 @@ public class PlayerData : Singleton<PlayerData>
     private void Update()
     {
         // A buff multiplies per-frame income only; brainsPerSecond itself stays unbuffed.
-        int bufferRate = buffProto == null ? 1 : buffProto.rate;
+        int buffRate = buffProto == null ? 1 : buffProto.rate;
         brainsPerSecond = CountBps(Time.deltaTime);
-        double brainsAdd = brainsPerSecond * Time.deltaTime * bufferRate;
+        double brainsAdd = brainsPerSecond * Time.deltaTime * buffRate;
         AddBrains(brainsAdd);
         CheckStoreHint();
         CheckRelicHint();
@@ -687,8 +687,8 @@ public class PlayerData : Singleton<PlayerData>
         {
             CheckAchievementUnlock("MakeBrain");
             checkSocialInterval = 0;
-            AccountManager.Instance.ReportScore((long)buildingsOwned, "leaderboard_com.torrario.heroclicker.level_rank");
-            AccountManager.Instance.ReportScore(brainsPerSecond, "leaderboard_com.torrario.heroclicker.dps_rank");
+            AccountManager.Instance.ReportScore(buildingsOwned, AccountManager.leaderboard_level);
+            AccountManager.Instance.ReportScore(brainsPerSecond, AccountManager.leaderboard_dps);
         }
         else
         {
@@ -737,18 +737,18 @@ public class PlayerData : Singleton<PlayerData>
     public double CountBps(float second)
     {
         double bps = 0;
-        int bufferRate = buffProto == null ? 1 : buffProto.rate;
+        int buffRate = buffProto == null ? 1 : buffProto.rate;
 		foreach (var item in buildings)
 		{
             double tempBps = GetBpsByBuildings(item.Key);
             bps += tempBps;
             if (buildBrains.ContainsKey(item.Key))
             {
-                buildBrains[item.Key] += tempBps * second * bufferRate;
+                buildBrains[item.Key] += tempBps * second * buffRate;
             }
             else
             {
-                double tempBuildingBrains = tempBps * second * bufferRate;
+                double tempBuildingBrains = tempBps * second * buffRate;
                 buildBrains.Add(item.Key, tempBuildingBrains);
             }
 		}
@@ -1009,8 +1009,8 @@ public class PlayerData : Singleton<PlayerData>
     //Click on the screeen, add brains
 	public void ClickAdd(Vector3 point)
 	{
-        int bufferRate = buffProto == null ? 1 : buffProto.rate;
-        double click = brainsPerClick * bufferRate;
+        int buffRate = buffProto == null ? 1 : buffProto.rate;
+        double click = brainsPerClick * buffRate;
         handmadeBrains += click;
         handmadeBrainsThisAscension += click;
         AddBrains(click);
@@ -1286,9 +1286,8 @@ public class PlayerData : Singleton<PlayerData>
     }
     private void CheckRelicHint()
     {
-        Dictionary<int, int> table = relics;
         relicNew = 0;
-        foreach (var item in table)
+        foreach (var item in relics)
         {
             if (item.Value == 1)
             {
@@ -1602,7 +1601,7 @@ public class PlayerData : Singleton<PlayerData>
         rebornStarted = DateTime.Now;
         RecountBpsOnce();
         CheckAchievementUnlock("Rebirth");
-        AccountManager.Instance.ReportScore((long)rebornTimes, "leaderboard_com.torrario.heroclicker.rebirth_rank");
+        AccountManager.Instance.ReportScore(rebornTimes, AccountManager.leaderboard_rebirth);
         AnalyticManager.Event("Reborn", rebornTimes);
         Save();
     }
