@@ -91,8 +91,8 @@ public class AccountManager:Singleton<AccountManager>
 	/// no id are skipped.
 	/// </summary>
 	public void SynchAchievements(){
-		foreach (var tmp in PlayerData.Instance.achievementsUnlocked) {
-			AchievementProto proto=ExcelReader.Get<AchievementProto>("AchievementProto",tmp.Key);
+		foreach (var unlocked in PlayerData.Instance.achievementsUnlocked) {
+			AchievementProto proto=ExcelReader.Get<AchievementProto>("AchievementProto",unlocked.Key);
 			if(string.IsNullOrEmpty(proto.googleId))
 				continue;
 			this.ReportProgress(100,proto.googleId);

@@ -32,11 +32,11 @@ public class ExcelReader
     /// </summary>
     public static T Get<T>(string table, int key) where T : ProtoFace {
         if (mDic.ContainsKey(table)) {
-            var a = mDic[table];
-            if (a.ContainsKey(key)) {
-                var b = a[key];
-                if (b.GetType() == typeof(T)) {
-                    return (T)b;
+            var rows = mDic[table];
+            if (rows.ContainsKey(key)) {
+                var row = rows[key];
+                if (row.GetType() == typeof(T)) {
+                    return (T)row;
                 }
                 else {
                     Debug.LogWarningFormat("Table {0}， Key {1} 的数据不是{2}类型", table, key, typeof(T));

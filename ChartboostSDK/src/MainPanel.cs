@@ -551,9 +551,9 @@ public class MainPanel : MonoBehaviour
 			// The count is truncated, e.g. 10 items at 0.25 flags 2, while 3 items at 0.25 flags
 			// none. The list is sorted by unit price first, so the flagged items are the first
 			// after sorting.
-			int num = (int)(costEffectiveList.Count * percent);
+			int flagCount = (int)(costEffectiveList.Count * percent);
 			costEffectiveList.Sort (ContentItemGoods.SortWithUnitPrice);
-			for (int i = 0; i < num; i++) {
+			for (int i = 0; i < flagCount; i++) {
 				costEffectiveList[i].ShowCostEffectiveFlag(true);
 			}
 		}

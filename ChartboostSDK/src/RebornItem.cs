@@ -6,10 +6,8 @@ public class RebornItem : ContentItemGoods
     public override void Init(ProtoFace proto)
     {
         base.Init(proto);
-        var name = itemName;
         // The same localized text serves as the item name and the price label.
-        var tmp = StringFormatEx.ToString(420129, PlayerData.language);
-        priceLabel.text = itemName.text = tmp;
+        priceLabel.text = itemName.text = StringFormatEx.ToString(420129, PlayerData.language);
         // Second argument is 100 times the rebirth count, e.g. 3 rebirths shows 3 and 300.
         description.text = string.Format(StringFormatEx.ToString(420130, PlayerData.language), Singleton<PlayerData>.Instance.rebornTimes, 100 * Singleton<PlayerData>.Instance.rebornTimes);
 

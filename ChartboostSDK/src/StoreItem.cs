@@ -35,15 +35,15 @@ public class StoreItem : ContentItemGoods
             heroDps.text = StringFormatEx.ToString(lv * bps, 2);
             amount = bps;
             // Assumes every building key has an entry in equipments; a missing key throws.
-            var dic = Singleton<PlayerData>.Instance.equipments[buildingProto.key];
+            var equips = Singleton<PlayerData>.Instance.equipments[buildingProto.key];
             var cnt = 0;
-            for (int i = 0; i < dic.Count; i++)
+            for (int i = 0; i < equips.Count; i++)
             {
-                if (Singleton<PlayerData>.Instance.upgradesActived.ContainsKey(dic[i].key))
+                if (Singleton<PlayerData>.Instance.upgradesActived.ContainsKey(equips[i].key))
                     cnt++;
             }
 
-            EquipNum.text = string.Format("{0}/{1}", cnt, dic.Count);
+            EquipNum.text = string.Format("{0}/{1}", cnt, equips.Count);
             NextLevelText.text = StringFormatEx.ToString(420001, PlayerData.language);
             LevelUpText.text = StringFormatEx.ToString(420002, PlayerData.language);
 
@@ -104,9 +104,9 @@ public class StoreItem : ContentItemGoods
             heroDps.text = "0";
             amount = bps;
 
-            var dic = Singleton<PlayerData>.Instance.equipments[buildingProto.key];
+            var equips = Singleton<PlayerData>.Instance.equipments[buildingProto.key];
 
-            EquipNum.text = string.Format("{0}/{1}", 0, dic.Count);
+            EquipNum.text = string.Format("{0}/{1}", 0, equips.Count);
 
             NextLevelText.text = StringFormatEx.ToString(420034, PlayerData.language);
             LevelUpText.text = StringFormatEx.ToString(420034, PlayerData.language);

@@ -248,7 +248,7 @@ public class UpgradeItem : ContentItemGoods
 		}
 		// Re-evaluates which item gets the cost-effective flag, after this item cleared its own
 		// flag.
-		GameLogic.Instance<Main>().mainPanel.RefreshCostEffectiveItem (0.03f);
+		GameLogic.Instance<Main>().mainPanel.RefreshCostEffectiveItem (MainPanel.EquipCostEffectiveNum);
 	}
 
 	protected override void OnBuySuccess ()
